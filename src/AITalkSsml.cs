@@ -1,0 +1,67 @@
+using UnityEngine;
+
+/// <summary>
+/// Builds the SSML by string concatenation; text goes in unescaped, so a &lt; or &amp; in AddText
+/// input ends up in the XML as is.
+/// </summary>
+public class AITalkSsml
+{
+	private string SsmlString;
+	private const string NewLine = "\n";
+
+	public AITalkSsml()
+	{
+		SsmlString = "<?xml version=\"1.0\" encoding=\"utf-8\" ?>";
+		SsmlString += NewLine + "<speak version=\"1.1\">";
+		SsmlString += NewLine;
+	}
+
+	public void StartSpeaker(string speaker)
+	{
+		SsmlString += string.Format("<voice name=\"{0}\">", speaker);
+	}
+
+	public void EndSpeaker()
+	{
+		SsmlString += "</voice>";
+	}
+
+	// pitch, rate, volume
+	// 各要素
+	// pitch: 0.0 ~2.0　 標準値：1　で話し方の声の高さを指定
+	// range:　 0.0 ~ 2.0, 標準値も同じで強弱の幅を指定
+	public void StartProsody(float pitch, float range, float rate, float volume)
+	{
+		// F1 rounds to one decimal, so pitch 1.04 becomes "1.0". The format uses the current
+		// culture, which may use a comma as the decimal mark.
+		SsmlString += string.Format("<prosody pitch=\"{0}\" range=\"{1}\" rate=\"{2}\" volume=\"{3}\">",
+			pitch.ToString("F1"), range.ToString("F1"), rate.ToString("F1"), volume.ToString("F1"));
+	}
+
+
+	public void EndProsody()
+	{
+		SsmlString += "</prosody>";
+	}
+
+	public void AddText(string text)
+	{
+		SsmlString += text;
+	}
+
+	/// <summary>
+	/// Closes speak; calling it twice adds a second closing tag. GetSsmlString returns the same
+	/// string without adding anything.
+	/// </summary>
+	public string MakeSsml()
+	{
+		SsmlString += NewLine + "</speak>";
+
+		return SsmlString;
+	}
+
+	public string GetSsmlString()
+	{
+		return SsmlString;
+	}
+}

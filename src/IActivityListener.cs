@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the isSaying flag with each activity notification.
+/// </summary>
+public interface IActivityListener
+{
+    void NotifyActivity(bool isSaying);
+}
