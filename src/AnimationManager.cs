@@ -100,19 +100,19 @@ public class AnimationManager : MonoBehaviour {
 		}
 
 		switch (ManagerList.HitomiManager.HitomiState) {
-		case HitomiManager.NORMAL:
+		case HitomiManager.Standby:
 			if (ManagerList.BehaviorManager.IsGesturePlaying) {
 				break;
 			}
 			//ビヘイビアー
 			switch (ManagerList.BehaviorManager.CurrentBehavior) {
-			case BehaviorManager.DEFAULT:
+			case BehaviorManager.Nothing:
 				//待機中
 				if (Random.Range (0, 100) == 1) {
 					PlayIdleAnimation ();
 				}
 				break;
-			case BehaviorManager.SPEAKING:
+			case BehaviorManager.Speaking:
 				//会話中
 
 				//震え
@@ -120,14 +120,14 @@ public class AnimationManager : MonoBehaviour {
 					PlaySpeakingAnimation ();
 				}
 				break;
-			case BehaviorManager.LOVING:
+			case BehaviorManager.Laughing:
 				PlayLaughingAnimation ();
 				break;
-			case BehaviorManager.PLAYING:
+			case BehaviorManager.PlayingGesture:
 				//遊んでイルアニメーション
 				PlayLaughingAnimation ();
 				break;
-			case BehaviorManager.SLEEP:
+			case BehaviorManager.Sleeping:
 				//寝る
 				if (Random.Range (0, 100) == 1) {
 					PlayAnimation ("sleeping"); //いびき
@@ -137,9 +137,9 @@ public class AnimationManager : MonoBehaviour {
 				break;
 			}
 			break;
-		case HitomiManager.ANGRY:
+		case HitomiManager.Frustration:
 			break;
-		case HitomiManager.TIRED:
+		case HitomiManager.Sleepy:
 			//疲労
 			if (Random.Range (0, 100) == 1) {
 				PlayAnimation ("sleepy"); //あくび＋むすっとした顔
@@ -159,9 +159,9 @@ public class AnimationManager : MonoBehaviour {
 			if (nowStateHash != PreviousStateHash) {
 				// The end of the eating clip closes the eating behaviour: the item is hidden and
 				// one food event is sent.
-				if (ManagerList.BehaviorManager.CurrentBehavior == BehaviorManager.EATING) {
+				if (ManagerList.BehaviorManager.CurrentBehavior == BehaviorManager.Eating) {
 					ManagerList.BehaviorManager.IsBehaviorRunning = false;
-					ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.DEFAULT;
+					ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Nothing;
 
 					ManagerList.ItemManager.SetPotechi (false);
 					//さやに通知
@@ -172,7 +172,7 @@ public class AnimationManager : MonoBehaviour {
 					ManagerList.BehaviorManager.IsGesturePlaying = false;
 					ManagerList.BehaviorManager.IsBehaviorRunning = false;
 
-					ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.DEFAULT;
+					ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Nothing;
 				}
 				// Starts the 2 to 4 second pause in which PlayIdleAnimation refuses to start a new
 				// idle clip.
@@ -273,7 +273,7 @@ public class AnimationManager : MonoBehaviour {
 		// Eating waits for any running clip to end so it is not dropped by PlayAnimation's busy
 		// check.
 		StartCoroutine (waitForAnimation (() => {
-			ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.EATING;
+			ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Eating;
 			ManagerList.ItemManager.SetPotechi (true);
 			//さやに通知しない
 			PlayAnimation ("eat_potato_start");
@@ -447,7 +447,7 @@ public class AnimationManager : MonoBehaviour {
 
 	public void Slip (bool isRight)
 	{
-		ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.SLIPPING;
+		ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Slipping;
 		// The static slipping flag stays set here. Update and SetTouching read it to keep the
 		// slipped pose.
 		BehaviorManager.IsSlipping = true;

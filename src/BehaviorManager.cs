@@ -379,7 +379,7 @@ public class BehaviorManager : MonoBehaviour {
 				Say("お腹すいたー");
 			}
 			else
-				ManagerList.HitomiManager.SetState(HitomiManager.Normal);
+				ManagerList.HitomiManager.SetState(HitomiManager.Standby);
 
 			ManagerList.AnimationManager.Hungry(isOn);
 			IsBehaviorRunning = false;
@@ -389,7 +389,7 @@ public class BehaviorManager : MonoBehaviour {
 	public void Sleep(bool isOn)
 	{
 		StartCoroutine(waitForBehavior(() => {
-			ManagerList.HitomiManager.SetState(HitomiManager.Normal);
+			ManagerList.HitomiManager.SetState(HitomiManager.Standby);
 			if (isOn)
 			{
 				ManagerList.SoundManager.StopSpeak();
@@ -403,7 +403,7 @@ public class BehaviorManager : MonoBehaviour {
 			}
 			else
 			{
-				ManagerList.HitomiManager.SetState(HitomiManager.Normal);
+				ManagerList.HitomiManager.SetState(HitomiManager.Standby);
 				CurrentBehavior = Nothing;
 				ManagerList.AnimationManager.Sleep(false, true);
 				ManagerList.SoundManager.AddSpeech(awakeUtter, "awake");
@@ -417,7 +417,7 @@ public class BehaviorManager : MonoBehaviour {
     public void SetSleepBehavior()
     {
         Debug.Log("set sleep behavito");
-        ManagerList.HitomiManager.SetState(HitomiManager.Normal);
+        ManagerList.HitomiManager.SetState(HitomiManager.Standby);
         CurrentBehavior = Sleeping;
         // Restores the sleep pose without notifying the server, unlike Sleep(true). It is used
         // when a scene reloads while the character was asleep.
@@ -500,8 +500,8 @@ public class BehaviorManager : MonoBehaviour {
     public void SetStandBy()
     {
         StartCoroutine(waitForBehavior(() => {
-            ManagerList.HitomiManager.SetState(HitomiManager.Normal);
-            ManagerList.HitomiManager.SetState(HitomiManager.Normal);
+            ManagerList.HitomiManager.SetState(HitomiManager.Standby);
+            ManagerList.HitomiManager.SetState(HitomiManager.Standby);
             CurrentBehavior = Nothing;
             ManagerList.AnimationManager.Sleep(false, true);
             ManagerList.RalvaliaGateway.SendChangeState(0);

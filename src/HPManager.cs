@@ -97,7 +97,7 @@ public class HPManager : MonoBehaviour {
 			}
 			// 计时改变时, 刷新画面
 			if (elapsedSeconds != (int)elapsedTime &&
-				ManagerList.SceneTransManager.GetActiveScene() == SceneTransManager.SceneType.Main) {
+				ManagerList.SceneTransManager.GetActiveScene() == SceneTransManager.SceneName.Main) {
 
 				// Example: elapsedTime 45.7 gives remain 74.3, which shows as "01:14".
 				var remain = recoveryTime - elapsedTime;
@@ -151,7 +151,7 @@ public class HPManager : MonoBehaviour {
 
 	public void SetMeter(){
 		var scene = ManagerList.SceneTransManager.GetActiveScene ();
-		if (scene != SceneTransManager.SceneType.Main)	return;
+		if (scene != SceneTransManager.SceneName.Main)	return;
 
 		setHpMeterText ();
 		setMeterValue (GetRatio ());
@@ -288,7 +288,7 @@ public class HPManager : MonoBehaviour {
 			}
 			saveHpValue (); 
 			SetMeter ();
-			if (ManagerList.SceneTransManager.GetActiveScene () == SceneTransManager.SceneType.Main) {
+			if (ManagerList.SceneTransManager.GetActiveScene () == SceneTransManager.SceneName.Main) {
 				// 回复时间提示
 				if (currentHP == maxHP) {
 					ManagerList.UIManager.SetHpRecoveryTime (false);

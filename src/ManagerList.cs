@@ -38,8 +38,6 @@ public static class ManagerList
 
     public static QuestionManager QuestionManager { get; set; }
 
-    public static ScenarioManager ScenarioManager { get; set; }
-
     public static FlashBackManager FlashBackManager { get; set; }
 
     public static GatyaManager GatyaManager { get; set; }

@@ -3,8 +3,6 @@ using System;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using Fungus;
-using LanvobexUtils;
 using UnityEngine.SceneManagement;
 
 public class PopupManager : MonoBehaviour {
@@ -239,9 +237,9 @@ public class PopupManager : MonoBehaviour {
     IEnumerator startPopupError(string errorText=null) {
         yield return new WaitForSeconds(0.5f);
         IsDisplayed = true;
-        PopupContent = AlertContentList.networkErrorContent;
+        PopupContent = AlertTextList.ErrorDialog;
         if (errorText == null) {
-            PopupPanelText.text = AlertTextList.PopupText[AlertContentList.networkErrorContent];
+            PopupPanelText.text = AlertTextList.PopupText[AlertTextList.ErrorDialog];
         } else {
             PopupPanelText.text = errorText;
         }
@@ -278,7 +276,7 @@ public class PopupManager : MonoBehaviour {
     /// </summary>
     public void onDiamondConfirmYesButtonClicked() {
         switch(PopupContent) {
-            case AlertContentList.changeGachaContent:
+            case AlertTextList.Gatya:
                 if (ManagerList.GatyaType.GetDrawType() == "rare") {
                     BGMManager.GetInstance().Play(BGMManager.Type.GachaRare);
                     ManagerList.GatyaType.SetBaseImage(ManagerList.GatyaType.GetDrawType());
@@ -294,20 +292,20 @@ public class PopupManager : MonoBehaviour {
                 ManagerList.GatyaManager.HideBackButton();
                 CloseDiamondConfirm();
                 break;
-            case AlertContentList.shopContent:
+            case AlertTextList.BuyDiamond:
                 CloseDiamondConfirm();
                 PopupDiamond();
                 break;
-            case AlertContentList.crushItemContent:
+            case AlertTextList.BuySkill:
                 CloseDiamondConfirm();
                 PopupDisablePanel();
                 ManagerList.RalvaliaGateway.AddSkill(ManagerList.SkillListManager.selectedSkillName);
                 break;
-            case AlertContentList.confirmPowerOutContent:
+            case AlertTextList.RecoverHp:
                 CloseDiamondConfirm();
                 ManagerList.HPManager.PrepareForRecoverHP();
                 break;
-            case AlertContentList.confirmUseDiamondContent:
+            case AlertTextList.AddHp:
                 CloseDiamondConfirm();
                 ManagerList.HPManager.PrepareForAddHP();
                 break;
@@ -319,10 +317,9 @@ public class PopupManager : MonoBehaviour {
     public void UseDiamond() {
         CloseDiamondConfirm();
         DiamondManager diamondManager = DiamondManager.Instance;
-        // Gacha draws pass freeable: false and every other confirmation uses the default, so only
-        // gacha spending is held to that rule.
-        if (PopupContent==AlertContentList.changeGachaContent) {
-            diamondManager.Decrement(_diamondNum, freeable: false);
+        // Gacha draws open no disable panel; every other confirmation uses the default and opens it.
+        if (PopupContent==AlertTextList.Gatya) {
+            diamondManager.Decrement(_diamondNum, isDisable: false);
         }
         else {
             diamondManager.Decrement(_diamondNum); 
@@ -333,7 +330,7 @@ public class PopupManager : MonoBehaviour {
             SceneManager.LoadScene(_nextScene);
         } else {
             switch (PopupContent) {
-                case AlertContentList.changeGachaContent:
+                case AlertTextList.Gatya:
                     ManagerList.GatyaType.hideTypeSelector();
                     break;
                 default:
@@ -680,10 +677,10 @@ public class PopupManager : MonoBehaviour {
 
         // Network errors send the player back to the title; PopupContent is reset first so a later
         // plain popup is not treated as another network error.
-        if (PopupContent == AlertContentList.networkErrorContent) {
+        if (PopupContent == AlertTextList.ErrorDialog) {
             PopupContent = 0;
             returnToTitle();
-        } else if (PopupContent == AlertContentList.askConnectionErrorContent) {
+        } else if (PopupContent == AlertTextList.RetryWWW) {
             ManagerList.RalvaliaGateway.IsAsking = false;
             ManagerList.BehaviorManager.IsBehaviorRunning = false;
         }
@@ -739,10 +736,10 @@ public class PopupManager : MonoBehaviour {
     public void PanelCenterButtonClicked() {
         this.CloseThreePopup();
         switch (PopupContent) {
-            case AlertContentList.confirmPowerOutContent:
+            case AlertTextList.RecoverHp:
                 // Opened after CloseThreePopup so the new PopupContent is set on a closed panel;
                 // the ad is shown only once its own Yes is pressed.
-                this.Popup(AlertContentList.confirmShowRewardedAdContent);
+                this.Popup(AlertTextList.AdsRecovery);
                 break;
             default:
                 break;
@@ -755,54 +752,54 @@ public class PopupManager : MonoBehaviour {
         CloseYesNoPopup();
         CloseThreePopup();
         switch (PopupContent) {
-            case AlertContentList.feedContent:
+            case AlertTextList.GiveFood:
                 Debug.Log("food will be given to Hitomi");
                 ManagerList.BehaviorManager.Eat();
                 break;
-            case AlertContentList.sleepContent:
+            case AlertTextList.Sleep:
                 Debug.Log("Hitomi will sleep");
                 ManagerList.BehaviorManager.Sleep(true);
                 break;
-            case AlertContentList.getUpContent:
+            case AlertTextList.Awake:
                 Debug.Log("Hitomi will get up");
                 ManagerList.BehaviorManager.Sleep(false);
                 break;
-            case AlertContentList.restartContent:
+            case AlertTextList.ReturnToMain:
                 SceneManager.LoadScene("Main");
                 break;
-            case AlertContentList.questionnaireContent:
+            case AlertTextList.Question:
                 ManagerList.UIManager.StartQuestionnaire();
                 break;
-            case AlertContentList.extendKeywordMaxContent:
+            case AlertTextList.ExtendKeyword:
                 UserKeywordList.ExtendKeywordLimit();
                 ManagerList.KeywordSetting.SetKeywordCount();
                 // This message replaces PopupContent with 0 only through Popup(string), so
                 // pressing its OK does no further action.
                 Popup("覚えられる言葉の数が5つ増えました！");
                 break;
-            case AlertContentList.cancelSkillContent:
+            case AlertTextList.SellItem:
                 DiamondManager diamondManager = DiamondManager.Instance;
-                // Cancelling a skill gives back one diamond as freeable before removing the item
+                // Cancelling a skill gives back one free diamond before removing the item
                 // and reloading both lists.
-                diamondManager.Increment(1, freeable: true);
+                diamondManager.Increment(1, DiamondManager.FreeCoin);
                 ManagerList.HitmosListManager.DeleteSeletectedItem();
                 ManagerList.HitmosListManager.ReloadList();
                 ManagerList.ShopItemManager.ReloadList();
                 break;
-            case AlertContentList.confirmShareInSocialContent:
+            case AlertTextList.TakePicture:
                 ManagerList.UIManager.ToggleActionButtons();
                 ManagerList.UIManager.ShareInSocial();
                 break;
-            case AlertContentList.goToBoothContent:
+            case AlertTextList.NotAcquiredItem:
                 ManagerList.ShopItemManager.SaveAndReturn();
                 break;
-            case AlertContentList.confirmPowerOutContent:
+            case AlertTextList.RecoverHp:
                 ManagerList.HPManager.ConfirmExtendHpMax();
                 break;
-            case AlertContentList.confirmShowRewardedAdContent:
+            case AlertTextList.AdsRecovery:
                 ManagerList.AdsManager.ShowRewardedAd();
                 break;
-            case AlertContentList.gameFinishAlertContent:
+            case AlertTextList.AppQuit:
                 Application.Quit();
                 break;
             default:

@@ -180,7 +180,7 @@ public class SettingPanel : MonoBehaviour
 	
 	public void onBackButtonClicked()
 	{
-		MenuScene.Instance.CloseSetting();
+		ManagerList.PopupManager.CloseSetting();
 	}
 
     private void RunScenarioSettings(string scenarioName)

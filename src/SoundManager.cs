@@ -268,7 +268,7 @@ public class SoundManager : MonoBehaviour {
                 
                 // The utterance display is stopped only in the main scene. IsSpeaking is not
                 // cleared here.
-                if (ManagerList.SceneTransManager.GetActiveScene() == SceneTransitionManager.MAIN) {
+                if (ManagerList.SceneTransManager.GetActiveScene() == SceneTransManager.SceneName.Main) {
                         ManagerList.UIManager.StopHitomiUtteranceDisplay(CurrentUtterance);
                 }           
         }

@@ -141,10 +141,9 @@ public class TouchManager : MonoBehaviour {
 
             }
             //とまどり中
-            if (ManagerList.HitomiManager.HitomiState == HitomiState.WaitingPositive || ManagerList.HitomiManager.HitomiState == HitomiState.Confusing)
+            if (ManagerList.HitomiManager.HitomiState == HitomiManager.Frustration)
             {
-                // This is the same tap-to-popup handling, used for the WaitingPositive and
-                // Confusing states.
+                // This is the same tap-to-popup handling, used for the Frustration state.
                 ManagerList.AnimationManager.IsSelfAnimationPlaying = false;
                 if (Input.GetMouseButtonDown(0))
                 {
@@ -511,7 +510,7 @@ public class TouchManager : MonoBehaviour {
     void SlippingUtter()
     {
         // A reaction line is dropped rather than queued while she is already talking.
-        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorControllState.Talking))
+        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorManager.Speaking))
         {
 
             // Random.Range with int arguments excludes the maximum, so the index is always valid.
@@ -523,7 +522,7 @@ public class TouchManager : MonoBehaviour {
 
     void MovingUtter()
     {
-        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorControllState.Talking))
+        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorManager.Speaking))
         {
             ManagerList.BehaviorManager.Say(this.movingUtter[UnityEngine.Random.Range(0, this.movingUtter.Count)], "IntonedVoice");
         }
@@ -531,7 +530,7 @@ public class TouchManager : MonoBehaviour {
 
     void AngryUtter()
     {
-        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorControllState.Talking))
+        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorManager.Speaking))
         {
             ManagerList.BehaviorManager.Say(this.angryUtter[UnityEngine.Random.Range(0, this.angryUtter.Count)], "IntonedVoice");
         }
@@ -539,7 +538,7 @@ public class TouchManager : MonoBehaviour {
 
     void HappyUtter()
     {
-        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorControllState.Talking))
+        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorManager.Speaking))
         {
             ManagerList.BehaviorManager.Say(this.happyUtter[UnityEngine.Random.Range(0, this.happyUtter.Count)], "IntonedVoice");
         }
@@ -550,7 +549,7 @@ public class TouchManager : MonoBehaviour {
     /// </summary>
     void EroticUtter()
     {
-        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorControllState.Talking))
+        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorManager.Speaking))
         {
             ManagerList.BehaviorManager.Say(this.eroticUtter[UnityEngine.Random.Range(0, this.eroticUtter.Count)], string.Empty, 1.3f, 1.1f, 1.5f, 1.6f, false);
         }

@@ -340,8 +340,8 @@ public class UIManager : MonoBehaviour {
 		}
 		NewsButton.SetActive (false);
 
-		if (false == (ManagerList.BehaviorManager.CheckCurrentState (BehaviorState.Talk) ||
-              ManagerList.HitomiManager.HitomiState == BehaviorState.Talk)) {
+		if (false == (ManagerList.BehaviorManager.CheckCurrentState (BehaviorManager.Speaking) ||
+              ManagerList.HitomiManager.HitomiState == BehaviorManager.Speaking)) {
 			HideStateText ();
 		}
 	}
@@ -567,7 +567,7 @@ public class UIManager : MonoBehaviour {
 
 	public void LifeMeterClicked() {
 		Debug.Log("sleep meter is clicked");
-		if (ManagerList.BehaviorManager.CurrentBehavior == BehaviorState.Sleep) {
+		if (ManagerList.BehaviorManager.CurrentBehavior == BehaviorManager.Sleeping) {
 			ManagerList.PopupManager.Popup(2);
 		} else {
 			ManagerList.PopupManager.Popup(1);

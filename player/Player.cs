@@ -1,0 +1,101 @@
+// The host's part: runs the game's frames and carries out the commands that stand in for the touch screen.
+using System;
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Player
+{
+    public const string Help =
+        "<Script>.<Method> [args]  invoke a public handler of a live script (what a button does)\n" +
+        "input <object> <text>     put text into the InputField of an object\n" +
+        "key <KeyCode>             press a key for one frame (Escape: the Android back key)\n" +
+        "wait <seconds>            let that much game time pass before the next command\n" +
+        "screen                    print the active objects and the text they show\n" +
+        "quit                      quit the game";
+
+    float waitUntil;
+
+    public Player()
+    {
+        Scenes.Register();
+    }
+
+    public void Start(string scene = "FirstRun") { Host.Start(scene); }
+
+    /// <summary>True while a wait command holds the next command back.</summary>
+    public bool Waiting { get { return Time.time < waitUntil; } }
+
+    /// <summary>Runs frames of dt game seconds until the condition holds; false if maxSeconds of game time pass first.</summary>
+    public bool RunUntil(Func<bool> condition, float maxSeconds, float dt = 0.05f)
+    {
+        float end = Time.time + maxSeconds;
+        while (!condition())
+        {
+            if (Time.time >= end || Host.QuitRequested) return false;
+            Host.Frame(dt);
+        }
+        return true;
+    }
+
+    public void RunFor(float seconds, float dt = 0.05f) { RunUntil(() => false, seconds, dt); }
+
+    /// <summary>Carries out one command line; what it prints is returned too.</summary>
+    public string Execute(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return string.Empty;
+        var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        string rest = parts.Length > 1 ? parts[1] : string.Empty;
+        string output;
+        switch (parts[0])
+        {
+            case "screen": output = Host.Screen(); break;
+            case "help": output = Help; break;
+            case "wait": waitUntil = Time.time + float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture); return string.Empty;
+            case "key": UnityEngine.Input.KeysDown.Add(Enum.Parse<KeyCode>(rest)); return string.Empty;
+            case "quit": Application.Quit(); return string.Empty;
+            case "input": output = SetInputField(rest); break;
+            default: output = parts[0].Contains('.') ? Invoke(parts[0], rest) : "unknown command: " + line; break;
+        }
+        if (output.Length > 0) Console.WriteLine(output.TrimEnd());
+        return output;
+    }
+
+    static string SetInputField(string rest)
+    {
+        var args = rest.Split(' ', 2);
+        var field = Host.Objects.Where(o => o.name == args[0] && o.activeInHierarchy)
+            .Select(o => o.GetComponent<InputField>()).FirstOrDefault(f => f is not null);
+        if (field is null) return "no input field: " + args[0];
+        field.text = args.Length > 1 ? args[1] : string.Empty;
+        return string.Empty;
+    }
+
+    static string Invoke(string target, string rest)
+    {
+        int dot = target.LastIndexOf('.');
+        string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+        var script = Host.FindScripts(typeName).OrderBy(s => s.gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
+        if (script is null) return "no live script: " + typeName;
+        var args = rest.Length == 0 ? new string[0] : rest.Split(' ');
+        var method = script.GetType().GetMethods().Where(m => m.Name == methodName && !m.IsStatic)
+            .OrderBy(m => m.GetParameters().Length == args.Length ? 0 : 1).FirstOrDefault();
+        if (method is null) return "no public method: " + target;
+        var parameters = method.GetParameters();
+        if (parameters.Length == 1 && parameters[0].ParameterType == typeof(string)) args = new[] { rest };
+        var values = parameters.Select((p, i) => i < args.Length
+            ? Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)
+            : p.DefaultValue).ToArray();
+        try
+        {
+            if (method.Invoke(script, values) is IEnumerator routine) script.StartCoroutine(routine);
+        }
+        catch (System.Reflection.TargetInvocationException e)
+        {
+            return "Exception: " + e.InnerException;
+        }
+        return string.Empty;
+    }
+}

@@ -1,0 +1,64 @@
+// The host's part: the scene table. Scenes are not written; each entry creates the objects (name or path) and the
+// project's scripts on them, as the code implies (what scripts find by name, who registers where, what persists).
+using UnityEngine;
+
+public static class Scenes
+{
+    static GameObject Make(string path, params System.Type[] scripts) { return Host.Make(path, scripts); }
+
+    public static void Register()
+    {
+        Host.Scenes["FirstRun"] = () =>
+        {
+            Make("FirstRun", typeof(FirstRun));
+            Make("Canvas/firstView");
+            Make("Canvas/alert");
+        };
+        Host.Scenes["Title"] = () => Make("Title");
+        Host.Scenes["WebView"] = () => Make("WebViewManager", typeof(WebViewManager));
+        Host.Scenes["ServiceInfo"] = () =>
+        {
+            Make("ServiceInfoManager", typeof(ServiceInfoManager));
+            Make("Canvas/VersionText");
+            Make("Canvas/IdText");
+        };
+        Host.Scenes["Prologue"] = () =>
+        {
+            Make("PrologueManager", typeof(PrologueManager));
+            Make("Canvas/mainText");
+            Make("keybordSound");
+            Make("tapSound");
+        };
+        Host.Scenes["OldAppTransfer"] = () =>
+        {
+            Make("OldAppTransferManager", typeof(OldAppTransferManager));
+            // The panels are shown by scaling them up, so they start scaled down.
+            Make("OldAppTransferManager/InputPanel").transform.localScale = new Vector3(0f, 0f, 0f);
+            Make("OldAppTransferManager/ResultPanel").transform.localScale = new Vector3(0f, 0f, 0f);
+            Make("OldAppTransferManager/InputPanel/InputText");
+            Make("OldAppTransferManager/InputPanel/ErrorText");
+            Make("OldAppTransferManager/ResultPanel/ResultText");
+        };
+        Host.Scenes["Popup"] = () =>
+        {
+            // PopupManager keeps its canvas across scenes, and with it the panels it found.
+            const string canvas = "PopupCanvas/";
+            Make("PopupCanvas", typeof(PopupManager));
+            foreach (var panel in new[] { "PopupPanel", "PopupEternalPanel", "PopupPanelYesNo", "PopupPanelThree" })
+            {
+                Make(canvas + panel, typeof(Popup));
+                Make(canvas + panel + "/PopupText");
+            }
+            foreach (var panel in new[] { "BackGroundOverlay", "DiamondPanel", "DiamondConfirmPanel", "flashBack", "HitomisPanel",
+                "ChoicePanel", "NotePanel", "Note", "SkillPanel", "DisablePanel", "InputTokenPanel", "AccountInfoPanel",
+                "SkillDebugPanel", "NetworkAlertPanel", "NotificationPanel" })
+                Make(canvas + panel, typeof(Popup));
+            Make(canvas + "BlackoutOverlay", typeof(Overlay));
+            foreach (var path in new[] { "AudioSource", "LoadingText", "ProgressBar", "DiamondConfirmPanel/useDiamondNum",
+                "DiamondConfirmPanel/diamondNum", "DiamondConfirmPanel/alertText", "ChoicePanel/choice1", "ChoicePanel/choice2",
+                "ChoicePanel/choice3", "ChoicePanel/choice4", "InputTokenPanel/tokenField", "AccountInfoPanel/accountInfo",
+                "SkillDebugPanel/skillInput" })
+                Make(canvas + path);
+        };
+    }
+}
