@@ -14,7 +14,25 @@ public static class Scenes
             Make("Canvas/firstView");
             Make("Canvas/alert");
         };
-        Host.Scenes["Title"] = () => Make("Title");
+        Host.Scenes["Title"] = () =>
+        {
+            Make("Title", typeof(Title), typeof(TitleSceneObserver));
+            Make("Title/Start");
+            Make("Title/Tips");
+            Make("Title/LoadButton/LoadButtonText");
+            // The managers that live on across scenes start here.
+            Make("DataLoader", typeof(DataLoader));
+            Make("APIGateway", typeof(APIGateway));
+            Make("AssetBundleGateway", typeof(AssetBundleGateway));
+            Make("ServiceStateCheck", typeof(ServiceStateCheck));
+            Make("UserManager", typeof(UserManager));
+            Make("RalvaliaGateway", typeof(RalvaliaGateway), typeof(RalvaliaClient));
+            Make("HPManager", typeof(HPManager));
+            Make("IAPManager", typeof(IAPManager));
+            Make("BackGroundMusic", typeof(BGMManager));
+        };
+        // The Main issue adds the room's objects and scripts.
+        Host.Scenes["Main"] = () => Make("MainSceneObserver", typeof(MainSceneObserver), typeof(SkillChoicesManager));
         Host.Scenes["WebView"] = () => Make("WebViewManager", typeof(WebViewManager));
         Host.Scenes["ServiceInfo"] = () =>
         {
@@ -43,7 +61,7 @@ public static class Scenes
         {
             // PopupManager keeps its canvas across scenes, and with it the panels it found.
             const string canvas = "PopupCanvas/";
-            Make("PopupCanvas", typeof(PopupManager));
+            Make("PopupCanvas", typeof(PopupManager), typeof(SceneTransManager), typeof(NotificationManager));
             foreach (var panel in new[] { "PopupPanel", "PopupEternalPanel", "PopupPanelYesNo", "PopupPanelThree" })
             {
                 Make(canvas + panel, typeof(Popup));
@@ -57,7 +75,7 @@ public static class Scenes
             foreach (var path in new[] { "AudioSource", "LoadingText", "ProgressBar", "DiamondConfirmPanel/useDiamondNum",
                 "DiamondConfirmPanel/diamondNum", "DiamondConfirmPanel/alertText", "ChoicePanel/choice1", "ChoicePanel/choice2",
                 "ChoicePanel/choice3", "ChoicePanel/choice4", "InputTokenPanel/tokenField", "AccountInfoPanel/accountInfo",
-                "SkillDebugPanel/skillInput" })
+                "SkillDebugPanel/skillInput", "NotificationPanel/notificationContent" })
                 Make(canvas + path);
         };
     }

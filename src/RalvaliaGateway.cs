@@ -10,6 +10,12 @@ public class RalvaliaGateway : MonoBehaviour {
 	public bool IsAsking { get; set; }
 
 	void Awake () {
+		if (DontDestroyManager.IsExist (gameObject.name)) {
+			Destroy (gameObject);
+			return;
+		}
+		DontDestroyOnLoad (gameObject);
+		DontDestroyManager.AddDontDestroyObject (gameObject);
 		ManagerList.RalvaliaGateway = this;
 	}
 

@@ -14,18 +14,22 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected readonly Player player = new Player();
+    protected readonly StandinServer server = new StandinServer();
     protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("STANDIN_DATA", dataDir);
         Environment.SetEnvironmentVariable("STANDIN_OFFLINE", null);
+        Environment.SetEnvironmentVariable("STANDIN_SERVER", server.BaseUrl);
         Restart();
     }
 
     /// <summary>Quits and starts the app again on the same data.</summary>
     protected void Restart()
     {
+        Application.Quit();
+        Host.Frame(0.01f);
         Host.Reset();
         DontDestroyManager.DestroyAll();
         foreach (var f in typeof(ManagerList).Assembly.GetTypes()
@@ -49,6 +53,12 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    /// <summary>The text of the shown object of that name.</summary>
+    protected static string TextOf(string name)
+    {
+        return Shown(name)?.GetComponent<UnityEngine.UI.Text>().text;
+    }
+
     protected static GameObject Shown(string name)
     {
         return Host.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
@@ -60,6 +70,7 @@ public abstract class GameTest : IDisposable
     {
         var exceptions = Host.Exceptions.ToList();
         Host.Reset();
+        server.Dispose();
         try { Directory.Delete(dataDir, true); } catch (IOException) { }
         Assert.Empty(exceptions);
     }

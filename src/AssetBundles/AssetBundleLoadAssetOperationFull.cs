@@ -3,24 +3,50 @@ using System;
 
 namespace AssetBundles {
     /// <summary>
-    /// Loads one asset from a downloaded bundle. Written by the Server issue.
+    /// Loads one asset from a bundle once the manager has downloaded it. A failed download ends
+    /// the operation with no asset.
     /// </summary>
     public class AssetBundleLoadAssetOperationFull : AssetBundleLoadAssetOperation {
+        protected string m_AssetBundleName;
+        protected string m_AssetName;
+        protected string m_DownloadingError;
+        protected Type m_Type;
         protected AssetBundleRequest m_Request = null;
 
         public AssetBundleLoadAssetOperationFull (string bundleName, string assetName, Type type) {
+            m_AssetBundleName = bundleName;
+            m_AssetName = assetName;
+            m_Type = type;
         }
 
         public override T GetAsset<T>() {
+            if (m_Request != null && m_Request.isDone) {
+                return m_Request.asset as T;
+            }
             return null;
         }
 
+        /// <summary>
+        /// Returns true while the bundle is still downloading.
+        /// </summary>
         public override bool Update () {
-            return false;
+            if (m_Request != null) {
+                return false;
+            }
+            LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle (m_AssetBundleName, out m_DownloadingError);
+            if (bundle != null) {
+                m_Request = bundle.m_AssetBundle.LoadAssetAsync (m_AssetName, m_Type);
+                return false;
+            }
+            return m_DownloadingError == null;
         }
 
         public override bool IsDone () {
-            return true;
+            if (m_Request == null && m_DownloadingError != null) {
+                Debug.LogError (m_DownloadingError);
+                return true;
+            }
+            return m_Request != null && m_Request.isDone;
         }
     }
 }

@@ -238,9 +238,16 @@ namespace UnityEngine
 
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 
+        /// <summary>The asset is read at once, so the request is done when it is returned.</summary>
+        public AssetBundleRequest LoadAssetAsync(string name, Type type)
+        {
+            return new AssetBundleRequest { asset = LoadAsset(name, type), isDone = true, progress = 1f };
+        }
+
         public Object LoadAsset(string name, Type type)
         {
             if (!entries.TryGetValue(name, out var data)) return null;
+            if (type == typeof(AssetBundleManifest)) return new AssetBundleManifest { name = name };
             if (type == typeof(TextAsset)) return new TextAsset(System.Text.Encoding.UTF8.GetString(data)) { name = name };
             var texture = new Texture2D(0, 0, TextureFormat.RGBA32, false) { name = name };
             texture.LoadImage(data);

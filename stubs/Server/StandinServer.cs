@@ -1,0 +1,164 @@
+// Stand-in for the game's servers (not the real ones): one HTTP program on 127.0.0.1 that answers, by URL path,
+// what the game asks of its servers. Replies are computed from the request and the data files in data/.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+
+public sealed class StandinServer : IDisposable
+{
+    static readonly byte[] BlankPng = Convert.FromBase64String(
+        "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+
+    readonly HttpListener listener = new HttpListener();
+    readonly JsonObject catalogue;
+    readonly List<JsonObject> users;
+    readonly object gate = new object();
+
+    /// <summary>http://127.0.0.1:PORT</summary>
+    public string BaseUrl { get; }
+
+    /// <summary>The setting that puts the service in maintenance.</summary>
+    public bool Maintenance { get; set; }
+
+    /// <summary>The setting that makes requests of these types (e.g. "check_item_revision") fail with a server error.</summary>
+    public readonly HashSet<string> Failing = new HashSet<string>();
+
+    /// <summary>Each request as "path-end type", in the order received.</summary>
+    public readonly List<string> Requests = new List<string>();
+
+    public StandinServer(int port = 0)
+    {
+        var dataDir = Path.Combine(AppContext.BaseDirectory, "data");
+        catalogue = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "catalogue.json"))).AsObject();
+        users = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "users.json")))["users"].AsArray().Select(u => u.AsObject()).ToList();
+        if (port == 0)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+        }
+        BaseUrl = "http://127.0.0.1:" + port;
+        listener.Prefixes.Add(BaseUrl + "/");
+        listener.Start();
+        Task.Run(Loop);
+    }
+
+    async Task Loop()
+    {
+        while (listener.IsListening)
+        {
+            HttpListenerContext context;
+            try { context = await listener.GetContextAsync(); }
+            catch (Exception) { return; }
+            _ = Task.Run(() => Handle(context));
+        }
+    }
+
+    void Handle(HttpListenerContext context)
+    {
+        string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+        int status = 200;
+        byte[] reply;
+        try
+        {
+            lock (gate) reply = Route(context.Request.Url.AbsolutePath, body);
+            if (reply is null) { status = 404; reply = Encoding.UTF8.GetBytes("not found"); }
+        }
+        catch (Exception e) when (e is JsonException || e is InvalidOperationException || e is KeyNotFoundException)
+        {
+            status = e.Message == "server error" ? 500 : 400;
+            reply = Encoding.UTF8.GetBytes(e.Message);
+        }
+        context.Response.StatusCode = status;
+        context.Response.OutputStream.Write(reply);
+        context.Response.Close();
+    }
+
+    byte[] Route(string path, string body)
+    {
+        string end = path.Substring(path.LastIndexOf('/') + 1);
+        var request = body.Length > 0 ? JsonNode.Parse(body)?.AsObject() : null;
+        Requests.Add(end + " " + request?["type"]);
+        if (Failing.Contains((string)request?["type"] ?? end)) throw new InvalidOperationException("server error");
+        if (path.EndsWith("/state/index.php")) return Json(new JsonObject { ["state"] = Maintenance ? "Maintenance" : "Available" });
+        if (end == "game_data.php") return Json(GameData(request));
+        if (end == "old_app.php") return Json(UserData(users.FirstOrDefault(u => (string)u["old_app_token"] == (string)request["tmp_token"])));
+        if (path.Contains("/equipment/")) return ItemBundle(end);
+        if (path.EndsWith("/ui/gachaimage")) return Bundle(catalogue["gacha_images"].AsArray().ToDictionary(n => (string)n, n => BlankPng));
+        if (path.EndsWith("/Android/Android")) return Bundle(new Dictionary<string, byte[]> { ["AssetBundleManifest"] = new byte[0] });
+        return null;
+    }
+
+    JsonNode GameData(JsonObject request)
+    {
+        string revision = catalogue["revision"].ToString();
+        switch ((string)request["type"])
+        {
+            case "check_item_revision":
+                return new JsonObject
+                {
+                    ["status"] = (string)request["revision"] == revision ? "none" : "update",
+                    ["items"] = string.Empty,
+                    ["revision"] = revision,
+                };
+            case "get_all_item_id":
+                return new JsonArray(Items().Select(i => (JsonNode)(string)i["item_id"]).ToArray());
+            default:
+                throw new InvalidOperationException("unknown game_data type " + request["type"]);
+        }
+    }
+
+    IEnumerable<JsonObject> Items() { return catalogue["items"].AsArray().Select(i => i.AsObject()); }
+
+    /// <summary>A user's data, items and skills; no user gives no user_data.</summary>
+    static JsonObject UserData(JsonObject user)
+    {
+        if (user is null) return new JsonObject { ["user_data"] = null, ["items"] = new JsonArray(), ["skills"] = new JsonArray() };
+        return new JsonObject
+        {
+            ["user_data"] = new JsonObject
+            {
+                ["user_id"] = (string)user["user_id"], ["name"] = (string)user["name"], ["token"] = (string)user["token"],
+                ["coin"] = (int)user["coin"], ["free_coin"] = (int)user["free_coin"],
+            },
+            ["items"] = user["items"].DeepClone(),
+            ["skills"] = user["skills"].DeepClone(),
+        };
+    }
+
+    /// <summary>An item's bundle: "info" is the item's JSON, "All" and the part images are blank PNGs.</summary>
+    byte[] ItemBundle(string itemId)
+    {
+        var item = Items().FirstOrDefault(i => (string)i["item_id"] == itemId);
+        if (item is null) return null;
+        var assets = catalogue["part_images"].AsArray().ToDictionary(n => (string)n + ".png", n => BlankPng);
+        assets["info.txt"] = Encoding.UTF8.GetBytes(item.ToJsonString());
+        return Bundle(assets);
+    }
+
+    /// <summary>A bundle is a zip whose entries are its assets by name.</summary>
+    static byte[] Bundle(Dictionary<string, byte[]> assets)
+    {
+        var stream = new MemoryStream();
+        using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+            foreach (var asset in assets)
+                using (var entry = zip.CreateEntry(asset.Key).Open()) entry.Write(asset.Value);
+        return stream.ToArray();
+    }
+
+    static byte[] Json(JsonNode node)
+    {
+        return Encoding.UTF8.GetBytes(node.ToJsonString(new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
+    }
+
+    public void Dispose() { listener.Close(); }
+}
