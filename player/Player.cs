@@ -20,6 +20,7 @@ public class Player
     public Player()
     {
         Scenes.Register();
+        AndroidJavaObject.Register(SpeechRecognizerPlugin.JavaClassName, typeof(SpeechRecognizerPlugin));
     }
 
     public void Start(string scene = "FirstRun") { Host.Start(scene); }

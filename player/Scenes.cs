@@ -25,14 +25,41 @@ public static class Scenes
             Make("APIGateway", typeof(APIGateway));
             Make("AssetBundleGateway", typeof(AssetBundleGateway));
             Make("ServiceStateCheck", typeof(ServiceStateCheck));
-            Make("UserManager", typeof(UserManager));
-            Make("RalvaliaGateway", typeof(RalvaliaGateway), typeof(RalvaliaClient));
             Make("HPManager", typeof(HPManager));
             Make("IAPManager", typeof(IAPManager));
             Make("BackGroundMusic", typeof(BGMManager));
         };
-        // The Main issue adds the room's objects and scripts.
-        Host.Scenes["Main"] = () => Make("MainSceneObserver", typeof(MainSceneObserver), typeof(SkillChoicesManager));
+        Host.Scenes["Main"] = () =>
+        {
+            // The managers that live on from here: the player's account, the game server's gateway and the voice.
+            Make("UserManager", typeof(UserManager));
+            Make("RalvaliaGateway", typeof(RalvaliaGateway));
+            Make("Sound", typeof(SoundManager), typeof(AITalkGateway), typeof(AITalkVoicePlayer), typeof(SpeechRecognitionManager));
+            Make("Sound/HitomiSpeaker");
+            // The room.
+            Make("MainSceneObserver", typeof(MainSceneObserver));
+            Make("UIManager", typeof(UIManager));
+            Make("BehaviorManager", typeof(BehaviorManager));
+            Make("HitomiManager", typeof(HitomiManager));
+            Make("AnimationManager", typeof(AnimationManager));
+            Make("TouchManager", typeof(TouchManager));
+            Make("LevelManager", typeof(LevelManager));
+            Make("DesireManager", typeof(DesireManager));
+            Make("DialogManager", typeof(DialogManager));
+            Make("NotificationManager", typeof(NotificationManager));
+            Make("QuestionManager", typeof(QuestionManager));
+            Make("ItemManager", typeof(ItemManager));
+            Make("FallingSkillManager", typeof(FallingSkillManager));
+            Make("EffectManager", typeof(EffectManager));
+            Make("NoteManager", typeof(NoteManager));
+            Make("AdsManager", typeof(AdsManager));
+            Make("LocalScenarioManager", typeof(LocalScenarioManager), typeof(SkillChoicesManager));
+            Make("FlashBackManager", typeof(FlashBackManager));
+            Make("SESpeaker", typeof(SoundEffectManager));
+            foreach (var part in new[] { "Hitomi/Body/Neck/Head", "Hitomi/Body/RightUpperArm/RightForeArm", "Hitomi/Body/LeftUpperArm/LeftForeArm",
+                "Hitomi/Body/RightThigh/RightCalf", "Hitomi/Body/LeftThigh/LeftCalf" })
+                Make(part);
+        };
         Host.Scenes["WebView"] = () => Make("WebViewManager", typeof(WebViewManager));
         Host.Scenes["ServiceInfo"] = () =>
         {
@@ -61,7 +88,7 @@ public static class Scenes
         {
             // PopupManager keeps its canvas across scenes, and with it the panels it found.
             const string canvas = "PopupCanvas/";
-            Make("PopupCanvas", typeof(PopupManager), typeof(SceneTransManager), typeof(NotificationManager));
+            Make("PopupCanvas", typeof(PopupManager), typeof(SceneTransManager));
             foreach (var panel in new[] { "PopupPanel", "PopupEternalPanel", "PopupPanelYesNo", "PopupPanelThree" })
             {
                 Make(canvas + panel, typeof(Popup));
@@ -75,7 +102,7 @@ public static class Scenes
             foreach (var path in new[] { "AudioSource", "LoadingText", "ProgressBar", "DiamondConfirmPanel/useDiamondNum",
                 "DiamondConfirmPanel/diamondNum", "DiamondConfirmPanel/alertText", "ChoicePanel/choice1", "ChoicePanel/choice2",
                 "ChoicePanel/choice3", "ChoicePanel/choice4", "InputTokenPanel/tokenField", "AccountInfoPanel/accountInfo",
-                "SkillDebugPanel/skillInput", "NotificationPanel/notificationContent" })
+                "SkillDebugPanel/skillInput" })
                 Make(canvas + path);
         };
     }

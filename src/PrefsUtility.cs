@@ -53,7 +53,7 @@ public static class PrefsUtility {
 	}
 
 	/// <summary>
-	/// 保存データとして想定している型(基本型・文字列・ジェネリックコレクション)以外の復元を拒否する
+	/// 保存データとして想定している型(基本型・文字列・ジェネリックコレクション)とゲーム自身の保存用の型以外の復元を拒否する
 	/// </summary>
 	private sealed class CollectionOnlyBinder : SerializationBinder {
 		/// <summary>
@@ -69,13 +69,17 @@ public static class PrefsUtility {
 		}
 
 		/// <summary>
-		/// Allows arrays of allowed types, primitives, strings, and the System.Collections.Generic
-		/// types from the core library, recursing into generic arguments. For example
+		/// Allows arrays of allowed types, primitives, strings, the game's own serializable types
+		/// (DialogManager.LogJSON, NoteManager.Note) and the System.Collections.Generic types from
+		/// the core library, recursing into generic arguments. For example
 		/// Dictionary&lt;string,int&gt; passes and Dictionary&lt;string,object&gt; fails.
 		/// </summary>
 		private static bool isAllowed(Type type) {
 			if (type.IsArray) {
 				return isAllowed(type.GetElementType());
+			}
+			if (type.Assembly == typeof(PrefsUtility).Assembly && type.IsSerializable) {
+				return true;
 			}
 			if (type.IsPrimitive || type == typeof(string)) {
 				return true;

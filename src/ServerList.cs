@@ -13,6 +13,7 @@ public static class ServerList {
 		urls = new Dictionary<string, string> ();
 		urls.Add ("get_item_list", rootUrl + "game_data.php");
 		urls.Add ("load_user_data_from_old_app_token", rootUrl + "old_app.php");
+		urls.Add ("ralvalia", rootUrl + "game.php");
 	}
 
 	public static string GetUrl (string key) {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -13,7 +15,7 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
-    protected readonly Player player = new Player();
+    protected readonly Player player;
     protected readonly StandinServer server = new StandinServer();
     protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
@@ -23,25 +25,68 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("STANDIN_OFFLINE", null);
         Environment.SetEnvironmentVariable("STANDIN_SERVER", server.BaseUrl);
         Restart();
+        player = new Player();
     }
 
-    /// <summary>Quits and starts the app again on the same data.</summary>
+    /// <summary>The game's static fields as a new process has them, taken before any test runs.</summary>
+    static readonly List<KeyValuePair<FieldInfo, Func<object>>> initialStatics = InitialStatics();
+
+    static List<KeyValuePair<FieldInfo, Func<object>>> InitialStatics()
+    {
+        var list = new List<KeyValuePair<FieldInfo, Func<object>>>();
+        foreach (var type in typeof(ManagerList).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+        {
+            RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsLiteral || f.IsInitOnly) continue;
+                object value = f.GetValue(null);
+                Func<object> initial = () => value;
+                if (value is Array array) initial = () => array.Clone();
+                else if (value is System.Collections.ICollection && value.GetType().IsGenericType)
+                {
+                    var copy = Activator.CreateInstance(value.GetType(), value);
+                    initial = () => Activator.CreateInstance(copy.GetType(), copy);
+                }
+                list.Add(new KeyValuePair<FieldInfo, Func<object>>(f, initial));
+            }
+        }
+        return list;
+    }
+
+    /// <summary>Quits and starts the app again on the same data: the game's static state is as a new process has it.</summary>
     protected void Restart()
     {
         Application.Quit();
         Host.Frame(0.01f);
         Host.Reset();
-        DontDestroyManager.DestroyAll();
-        foreach (var f in typeof(ManagerList).Assembly.GetTypes()
-            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-            .Where(f => f.Name == "IsExist" && f.FieldType == typeof(bool) && !f.IsLiteral))
-            f.SetValue(null, false);
+        foreach (var s in initialStatics) s.Key.SetValue(null, s.Value());
     }
 
     protected void Begin(string scene)
     {
         player.Start(scene);
         player.RunFor(0.1f);
+    }
+
+    /// <summary>
+    /// Starts at the title, waits for the items to load and taps into the room. Voice is off unless a test turns
+    /// it on, so that lines show without synthesis.
+    /// </summary>
+    protected void EnterMain(bool voice = false)
+    {
+        PlayerPrefs.SetInt("voice", voice ? 1 : 0);
+        PlayerPrefs.Save();
+        Begin("Title");
+        Assert.True(player.RunUntil(() => Shown("Start") is not null, 20f));
+        Run("Title.OnScreenClicked");
+        Assert.Equal("Main", Host.ActiveScene);
+    }
+
+    /// <summary>Runs until the character's speech bubble shows the whole line.</summary>
+    protected bool Says(string line, float seconds = 15f)
+    {
+        return player.RunUntil(() => TextOf("HitomiUtterance") == line, seconds);
     }
 
     protected void Run(params string[] commands)

@@ -12,13 +12,13 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
-public sealed class StandinServer : IDisposable
+public sealed partial class StandinServer : IDisposable
 {
     static readonly byte[] BlankPng = Convert.FromBase64String(
         "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 
     readonly HttpListener listener = new HttpListener();
-    readonly JsonObject catalogue;
+    readonly JsonObject catalogue, talk, notices;
     readonly List<JsonObject> users;
     readonly object gate = new object();
 
@@ -31,14 +31,19 @@ public sealed class StandinServer : IDisposable
     /// <summary>The setting that makes requests of these types (e.g. "check_item_revision") fail with a server error.</summary>
     public readonly HashSet<string> Failing = new HashSet<string>();
 
+    /// <summary>The setting that makes requests of these types get no answer at all, as a server that does not respond.</summary>
+    public readonly HashSet<string> Unanswered = new HashSet<string>();
+    readonly System.Threading.CancellationTokenSource closing = new System.Threading.CancellationTokenSource();
+
     /// <summary>Each request as "path-end type", in the order received.</summary>
     public readonly List<string> Requests = new List<string>();
 
     public StandinServer(int port = 0)
     {
-        var dataDir = Path.Combine(AppContext.BaseDirectory, "data");
-        catalogue = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "catalogue.json"))).AsObject();
-        users = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "users.json")))["users"].AsArray().Select(u => u.AsObject()).ToList();
+        catalogue = Data("catalogue.json");
+        talk = Data("talk.json");
+        notices = Data("notifications.json");
+        users = Data("users.json")["users"].AsArray().Select(u => u.AsObject()).ToList();
         if (port == 0)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -50,6 +55,11 @@ public sealed class StandinServer : IDisposable
         listener.Prefixes.Add(BaseUrl + "/");
         listener.Start();
         Task.Run(Loop);
+    }
+
+    static JsonObject Data(string file)
+    {
+        return JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", file))).AsObject();
     }
 
     async Task Loop()
@@ -66,6 +76,13 @@ public sealed class StandinServer : IDisposable
     void Handle(HttpListenerContext context)
     {
         string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+        bool unanswered;
+        lock (gate) unanswered = Unanswered.Any(t => body.Contains("\"type\":\"" + t + "\""));
+        if (unanswered)
+        {
+            closing.Token.WaitHandle.WaitOne();
+            return;
+        }
         int status = 200;
         byte[] reply;
         try
@@ -92,6 +109,7 @@ public sealed class StandinServer : IDisposable
         if (path.EndsWith("/state/index.php")) return Json(new JsonObject { ["state"] = Maintenance ? "Maintenance" : "Available" });
         if (end == "game_data.php") return Json(GameData(request));
         if (end == "old_app.php") return Json(UserData(users.FirstOrDefault(u => (string)u["old_app_token"] == (string)request["tmp_token"])));
+        if (end == "game.php") return Json(Game(request));
         if (path.Contains("/equipment/")) return ItemBundle(end);
         if (path.EndsWith("/ui/gachaimage")) return Bundle(catalogue["gacha_images"].AsArray().ToDictionary(n => (string)n, n => BlankPng));
         if (path.EndsWith("/Android/Android")) return Bundle(new Dictionary<string, byte[]> { ["AssetBundleManifest"] = new byte[0] });
@@ -123,15 +141,20 @@ public sealed class StandinServer : IDisposable
     static JsonObject UserData(JsonObject user)
     {
         if (user is null) return new JsonObject { ["user_data"] = null, ["items"] = new JsonArray(), ["skills"] = new JsonArray() };
+        var data = new JsonObject();
+        foreach (var key in new[] { "user_id", "name", "token", "level", "max_hp", "coin", "free_coin" }) data[key] = user[key].ToString();
+        var owned = AcquiredItems(user);
+        owned["user_data"] = data;
+        return owned;
+    }
+
+    /// <summary>The user's items (id and count) and skills (name).</summary>
+    static JsonObject AcquiredItems(JsonObject user)
+    {
         return new JsonObject
         {
-            ["user_data"] = new JsonObject
-            {
-                ["user_id"] = (string)user["user_id"], ["name"] = (string)user["name"], ["token"] = (string)user["token"],
-                ["coin"] = (int)user["coin"], ["free_coin"] = (int)user["free_coin"],
-            },
-            ["items"] = user["items"].DeepClone(),
-            ["skills"] = user["skills"].DeepClone(),
+            ["items"] = new JsonArray(user["items"].AsObject().Select(i => (JsonNode)new JsonObject { ["item_id"] = i.Key, ["count"] = (int)i.Value }).ToArray()),
+            ["skills"] = new JsonArray(user["skills"].AsArray().Select(s => (JsonNode)new JsonObject { ["skill_name"] = (string)s }).ToArray()),
         };
     }
 
@@ -160,5 +183,9 @@ public sealed class StandinServer : IDisposable
         return Encoding.UTF8.GetBytes(node.ToJsonString(new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
     }
 
-    public void Dispose() { listener.Close(); }
+    public void Dispose()
+    {
+        closing.Cancel();
+        listener.Close();
+    }
 }

@@ -30,7 +30,7 @@ namespace UnityEngine
     public class WWW : IWaitable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-        static readonly List<Task> pending = new List<Task>();
+        static readonly List<KeyValuePair<Task, DateTime>> pending = new List<KeyValuePair<Task, DateTime>>();
         byte[] body;
         volatile bool done;
 
@@ -42,7 +42,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             var task = Send(Redirect(url), postData, headers ?? new Dictionary<string, string>());
-            lock (pending) pending.Add(task);
+            lock (pending) pending.Add(new KeyValuePair<Task, DateTime>(task, DateTime.UtcNow));
         }
 
         internal static string Redirect(string url)
@@ -77,12 +77,19 @@ namespace UnityEngine
             finally { done = true; }
         }
 
-        /// <summary>Waits (up to ten seconds) for the requests in flight, so that a test's game time does not outrun them.</summary>
+        /// <summary>
+        /// Waits for the requests in flight, each up to three seconds after it started, so that a test's game time
+        /// does not outrun the network; a request that the server leaves unanswered then times out in game time.
+        /// </summary>
         internal static void WaitForPending()
         {
-            Task[] tasks;
-            lock (pending) { pending.RemoveAll(t => t.IsCompleted); tasks = pending.ToArray(); }
-            if (tasks.Length > 0) Task.WaitAll(tasks, TimeSpan.FromSeconds(10));
+            KeyValuePair<Task, DateTime>[] tasks;
+            lock (pending) { pending.RemoveAll(t => t.Key.IsCompleted); tasks = pending.ToArray(); }
+            foreach (var t in tasks)
+            {
+                var left = t.Value.AddSeconds(3) - DateTime.UtcNow;
+                if (left > TimeSpan.Zero) t.Key.Wait(left);
+            }
         }
 
         public bool isDone { get { return done; } }

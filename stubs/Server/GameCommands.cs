@@ -1,0 +1,109 @@
+// Stand-in for the game's servers: the game commands that RalvaliaGateway sends (PostDataJSON bodies, ReplyJSON
+// answers), with the users kept in memory.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public sealed partial class StandinServer
+{
+    JsonNode Game(JsonObject request)
+    {
+        string type = (string)request["type"];
+        if (type == "add_new_user") return NewUser();
+        var user = users.FirstOrDefault(u => (string)u["user_id"] == (string)request["user_id"]);
+        if (user is null) return Status("error", "unknown user");
+        switch (type)
+        {
+            case "chat":
+                return Reply(user, (string)request["input"]);
+            case "free":
+                var lines = talk["free"].AsArray();
+                int count = (int?)user["free_count"] ?? 0;
+                user["free_count"] = count + 1;
+                return new JsonObject { ["status"] = "ok", ["result"] = Fill((string)lines[count % lines.Count], user, string.Empty) };
+            case "game_param":
+            case "change_state":
+                user["state"] = (string)request["state"];
+                return Status("ok", (string)request["state"]);
+            case "set_level":
+                user["level"] = int.Parse((string)request["level"]);
+                return Status("ok", (string)request["level"]);
+            case "set_tp":
+                user["tp"] = int.Parse((string)request["tp"]);
+                return Status("ok", (string)request["tp"]);
+            case "have_food":
+                user["food"] = ((int?)user["food"] ?? 0) + 1;
+                return Status("ok", user["food"].ToString());
+            case "get_user_acquired_item":
+                return AcquiredItems(user);
+            case "incorrect_item":
+            case "incorrect_skill":
+                if (user["reports"] is null) user["reports"] = new JsonArray();
+                user["reports"].AsArray().Add(type + " " + request[type + "_log"]);
+                return Status("ok", type);
+            case "get_notification":
+            case "get_personal_notification":
+                return Notices(user, type == "get_notification" ? "notification" : "personal", (string)request["last_id"]);
+            case "increase_coin":
+            case "decrease_coin":
+                string purse = (string)request["coin_type"] == "free" ? "free_coin" : "coin";
+                int change = int.Parse((string)request["coin"]) * (type == "increase_coin" ? 1 : -1);
+                if ((int)user[purse] + change < 0) return Status("error", "not enough coins");
+                user[purse] = (int)user[purse] + change;
+                return Coins(user);
+            default:
+                throw new InvalidOperationException("unknown command " + type);
+        }
+    }
+
+    /// <summary>The user that the server made for request "add_new_user", keyed by a new id and token.</summary>
+    JsonNode NewUser()
+    {
+        int id = users.Max(u => int.Parse((string)u["user_id"])) + 1;
+        var user = new JsonObject
+        {
+            ["user_id"] = id.ToString(), ["name"] = "名無し", ["token"] = "token-" + Guid.NewGuid().ToString("N"),
+            ["level"] = 1, ["max_hp"] = 100, ["coin"] = 0, ["free_coin"] = 0, ["items"] = new JsonObject(), ["skills"] = new JsonArray(),
+        };
+        users.Add(user);
+        return new JsonObject { ["status"] = "ok", ["result"] = id.ToString(), ["token"] = (string)user["token"] };
+    }
+
+    /// <summary>The reply to an utterance: the first rule whose word it holds, else the default, with its choices.</summary>
+    JsonNode Reply(JsonObject user, string input)
+    {
+        var rule = talk["rules"].AsArray().FirstOrDefault(r => r["words"].AsArray().Any(w => input.Contains((string)w)));
+        var reply = new JsonObject { ["status"] = "ok", ["result"] = Fill((string)(rule?["reply"] ?? talk["default"]), user, input) };
+        if (rule?["choices"] is JsonNode choices) reply["choices"] = choices.DeepClone();
+        return reply;
+    }
+
+    static string Fill(string text, JsonObject user, string input)
+    {
+        return text.Replace("{input}", input).Replace("{name}", (string)user["name"]);
+    }
+
+    /// <summary>The notices of that list newer than last_id.</summary>
+    JsonNode Notices(JsonObject user, string list, string lastId)
+    {
+        int last = int.TryParse(lastId, out var n) ? n : 0;
+        var newer = notices[list].AsArray().Where(i => int.Parse((string)i["id"]) > last).Select(i =>
+        {
+            var notice = i.DeepClone().AsObject();
+            notice["content"] = Fill((string)notice["content"], user, string.Empty);
+            return (JsonNode)notice;
+        });
+        return new JsonObject { ["notification"] = new JsonArray(newer.ToArray()) };
+    }
+
+    /// <summary>The user's paid and free coins after a change.</summary>
+    static JsonObject Coins(JsonObject user)
+    {
+        return new JsonObject { ["status"] = "ok", ["coin"] = user["coin"].ToString(), ["free_coin"] = user["free_coin"].ToString() };
+    }
+
+    static JsonObject Status(string status, string message)
+    {
+        return new JsonObject { ["status"] = status, ["message"] = message };
+    }
+}
