@@ -11,6 +11,7 @@ public class Player
         "<Script>.<Method> [args]  invoke a public handler of a live script (what a button does)\n" +
         "input <object> <text>     put text into the InputField of an object\n" +
         "key <KeyCode>             press a key for one frame (Escape: the Android back key)\n" +
+        "say [text]                speak to the speech recognizer (nothing: silence)\n" +
         "wait <seconds>            let that much game time pass before the next command\n" +
         "screen                    print the active objects and the text they show\n" +
         "quit                      quit the game";
@@ -57,6 +58,7 @@ public class Player
             case "wait": waitUntil = Time.time + float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture); return string.Empty;
             case "key": UnityEngine.Input.KeysDown.Add(Enum.Parse<KeyCode>(rest)); return string.Empty;
             case "quit": Application.Quit(); return string.Empty;
+            case "say": SpeechRecognizerPlugin.Say(rest); return string.Empty;
             case "input": output = SetInputField(rest); break;
             default: output = parts[0].Contains('.') ? Invoke(parts[0], rest) : "unknown command: " + line; break;
         }
@@ -80,12 +82,16 @@ public class Player
         string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
         var script = Host.FindScripts(typeName).OrderBy(s => s.gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
         if (script is null) return "no live script: " + typeName;
+        // Words are the arguments; a method that needs one text takes the whole rest of the line.
         var args = rest.Length == 0 ? new string[0] : rest.Split(' ');
-        var method = script.GetType().GetMethods().Where(m => m.Name == methodName && !m.IsStatic)
-            .OrderBy(m => m.GetParameters().Length == args.Length ? 0 : 1).FirstOrDefault();
-        if (method is null) return "no public method: " + target;
+        int Required(System.Reflection.MethodInfo m) => m.GetParameters().Count(p => !p.HasDefaultValue);
+        var method = script.GetType().GetMethods()
+            .Where(m => m.Name == methodName && !m.IsStatic && Required(m) <= Math.Max(args.Length, 1) && m.GetParameters().Length >= Math.Min(args.Length, 1))
+            .OrderBy(m => m.GetParameters().Length == args.Length ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault();
+        if (method is null) return "no public method for these arguments: " + target;
         var parameters = method.GetParameters();
-        if (parameters.Length == 1 && parameters[0].ParameterType == typeof(string)) args = new[] { rest };
+        if (parameters.Length > 0 && Required(method) <= 1 && parameters[0].ParameterType == typeof(string) && args.Length > parameters.Length)
+            args = new[] { rest };
         var values = parameters.Select((p, i) => i < args.Length
             ? Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)
             : p.DefaultValue).ToArray();

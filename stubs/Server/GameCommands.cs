@@ -9,8 +9,14 @@ public sealed partial class StandinServer
     JsonNode Game(JsonObject request)
     {
         string type = (string)request["type"];
-        if (type == "add_new_user") return NewUser();
+        if (type == "add_new_user") return NewUser(null, null);
         var user = users.FirstOrDefault(u => (string)u["user_id"] == (string)request["user_id"]);
+        // The device remembers a user that an earlier run of this stand-in made: it is taken in again.
+        if (user is null && int.TryParse((string)request["user_id"], out var known) && known > 0)
+        {
+            NewUser((string)request["user_id"], (string)request["token"]);
+            user = users[users.Count - 1];
+        }
         if (user is null) return Status("error", "unknown user");
         switch (type)
         {
@@ -56,17 +62,17 @@ public sealed partial class StandinServer
         }
     }
 
-    /// <summary>The user that the server made for request "add_new_user", keyed by a new id and token.</summary>
-    JsonNode NewUser()
+    /// <summary>A new user, with a new id and token unless given (request "add_new_user").</summary>
+    JsonNode NewUser(string id, string token)
     {
-        int id = users.Max(u => int.Parse((string)u["user_id"])) + 1;
+        id ??= (users.Max(u => int.Parse((string)u["user_id"])) + 1).ToString();
         var user = new JsonObject
         {
-            ["user_id"] = id.ToString(), ["name"] = "名無し", ["token"] = "token-" + Guid.NewGuid().ToString("N"),
+            ["user_id"] = id, ["name"] = "名無し", ["token"] = token ?? "token-" + Guid.NewGuid().ToString("N"),
             ["level"] = 1, ["max_hp"] = 100, ["coin"] = 0, ["free_coin"] = 0, ["items"] = new JsonObject(), ["skills"] = new JsonArray(),
         };
         users.Add(user);
-        return new JsonObject { ["status"] = "ok", ["result"] = id.ToString(), ["token"] = (string)user["token"] };
+        return new JsonObject { ["status"] = "ok", ["result"] = id, ["token"] = (string)user["token"] };
     }
 
     /// <summary>The reply to an utterance: the first rule whose word it holds, else the default, with its choices.</summary>

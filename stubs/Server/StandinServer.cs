@@ -103,6 +103,7 @@ public sealed partial class StandinServer : IDisposable
     byte[] Route(string path, string body)
     {
         string end = path.Substring(path.LastIndexOf('/') + 1);
+        if (end == "textToSpeech") return TextToSpeech(body);
         var request = body.Length > 0 ? JsonNode.Parse(body)?.AsObject() : null;
         Requests.Add(end + " " + request?["type"]);
         if (Failing.Contains((string)request?["type"] ?? end)) throw new InvalidOperationException("server error");

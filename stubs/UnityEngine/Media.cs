@@ -37,14 +37,23 @@ namespace UnityEngine
     {
         /// <summary>Every clip this source was asked to play, in order.</summary>
         public readonly List<AudioClip> Played = new List<AudioClip>();
-        public bool IsPlaying { get; private set; }
+        bool playing;
+        float oneShotEnd;
+
+        /// <summary>Playing its clip, or a one-shot clip whose length has not passed yet.</summary>
+        public bool IsPlaying { get { return playing || Time.time < oneShotEnd; } }
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
 
-        public void Play() { Played.Add(clip); IsPlaying = true; }
-        public void Stop() { IsPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { Played.Add(clip); }
+        public void Play() { Played.Add(clip); playing = true; }
+        public void Stop() { playing = false; oneShotEnd = 0f; }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            Played.Add(clip);
+            oneShotEnd = Math.Max(oneShotEnd, Time.time + clip.length);
+        }
     }
 
     public class RuntimeAnimatorController : Object { }
