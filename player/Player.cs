@@ -10,6 +10,7 @@ public class Player
     public const string Help =
         "<Script>.<Method> [args]  invoke a public handler of a live script (what a button does)\n" +
         "input <object> <text>     put text into the InputField of an object\n" +
+        "click <text or object>    click the shown button that shows that text (or has that name)\n" +
         "key <KeyCode>             press a key for one frame (Escape: the Android back key)\n" +
         "say [text]                speak to the speech recognizer (nothing: silence)\n" +
         "wait <seconds>            let that much game time pass before the next command\n" +
@@ -60,6 +61,7 @@ public class Player
             case "quit": Application.Quit(); return string.Empty;
             case "say": SpeechRecognizerPlugin.Say(rest); return string.Empty;
             case "input": output = SetInputField(rest); break;
+            case "click": output = Click(rest); break;
             default: output = parts[0].Contains('.') ? Invoke(parts[0], rest) : "unknown command: " + line; break;
         }
         if (output.Length > 0) Console.WriteLine(output.TrimEnd());
@@ -74,6 +76,24 @@ public class Player
         if (field is null) return "no input field: " + args[0];
         field.text = args.Length > 1 ? args[1] : string.Empty;
         return string.Empty;
+    }
+
+    static string Click(string label)
+    {
+        var button = Host.Objects.Where(o => o.activeInHierarchy && o.transform.localScale.x != 0f)
+            .Select(o => o.GetComponents<Button>().FirstOrDefault())
+            .FirstOrDefault(b => b is not null && (b.gameObject.name == label || ShownText(b.transform) == label));
+        if (button is null) return "no shown button: " + label;
+        button.onClick.Invoke();
+        return string.Empty;
+    }
+
+    /// <summary>The first text that the object or its children show.</summary>
+    static string ShownText(Transform t)
+    {
+        var text = t.gameObject.GetComponents<Text>().FirstOrDefault()?.text;
+        foreach (Transform child in t) text ??= ShownText(child);
+        return text;
     }
 
     static string Invoke(string target, string rest)

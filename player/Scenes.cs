@@ -60,6 +60,7 @@ public static class Scenes
                 "Hitomi/Body/RightThigh/RightCalf", "Hitomi/Body/LeftThigh/LeftCalf" })
                 Make(part);
         };
+        Host.Scenes["Menu"] = () => Make("Menu", typeof(LoadAccountManager));
         Host.Scenes["WebView"] = () => Make("WebViewManager", typeof(WebViewManager));
         Host.Scenes["ServiceInfo"] = () =>
         {
@@ -99,6 +100,19 @@ public static class Scenes
                 "SkillDebugPanel", "NetworkAlertPanel", "NotificationPanel" })
                 Make(canvas + panel, typeof(Popup));
             Make(canvas + "BlackoutOverlay", typeof(Overlay));
+            foreach (var panel in new[] { "MenuPanel", "SettingPanel", "KeywordPanel", "LogPanel", "PopupScrollPanel" })
+                Make(canvas + panel, typeof(Popup));
+            Make(canvas + "MenuPanel", typeof(MenuPanel));
+            Make(canvas + "MenuPanel/ItemList");
+            Make(canvas + "SettingPanel", typeof(SettingPanel));
+            Make(canvas + "SettingPanel/ItemList/_itemListContent");
+            Make(canvas + "SettingPanel/_itemNode/SettingText");
+            // A row template, like a prefab: not shown itself; its copies are scaled up.
+            Make(canvas + "SettingPanel/_itemNode").transform.localScale = new Vector3(0f, 0f, 0f);
+            Make(canvas + "LogPanel", typeof(LogPanel));
+            Make(canvas + "LogPanel/logText");
+            Make(canvas + "KeywordPanel", typeof(KeywordPanel));
+            Make(canvas + "KeywordPanel/keywordText");
             foreach (var path in new[] { "AudioSource", "LoadingText", "ProgressBar", "DiamondConfirmPanel/useDiamondNum",
                 "DiamondConfirmPanel/diamondNum", "DiamondConfirmPanel/alertText", "ChoicePanel/choice1", "ChoicePanel/choice2",
                 "ChoicePanel/choice3", "ChoicePanel/choice4", "InputTokenPanel/tokenField", "AccountInfoPanel/accountInfo",

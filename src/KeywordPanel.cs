@@ -1,9 +1,18 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// The list of taught words. Written by the Panels issue.
+/// The list of taught words, each with the reply the character gives to it.
 /// </summary>
 public class KeywordPanel : MonoBehaviour {
 
-	public void InitializeKeywordList () { }
+	private const string separator = " : ";
+
+	public void InitializeKeywordList () {
+		string list = string.Empty;
+		foreach (var keyword in UserKeywordList.GetKeywordSet ()) {
+			list += keyword.Key + separator + keyword.Value + "\n";
+		}
+		gameObject.transform.FindChild ("keywordText").GetComponent<Text> ().text = list;
+	}
 }

@@ -37,7 +37,8 @@ public class LoadAccountManager : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		
+		// The Menu scene opens on the settings, whose scenario rows come from the server.
+		ManagerList.RalvaliaGateway.GetPersonality();
 	}
 	
 	// Update is called once per frame

@@ -1,9 +1,12 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// The menu panel. Written by the Panels issue.
+/// The menu panel: a scrolling list that opens at its top.
 /// </summary>
 public class MenuPanel : MonoBehaviour {
 
-	public void SetScrollTop () { }
+	public void SetScrollTop () {
+		gameObject.transform.FindChild ("ItemList").GetComponent<ScrollRect> ().verticalNormalizedPosition = 1;
+	}
 }

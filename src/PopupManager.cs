@@ -149,6 +149,13 @@ public class PopupManager : MonoBehaviour {
         this.skillInput = GameObject.Find("skillInput").GetComponent<InputField>();
         this.NetworkAlertPanel = GameObject.Find("NetworkAlertPanel").GetComponent<Popup>();
         this.NotificationPanel = GameObject.Find("NotificationPanel").GetComponent<Popup>();
+        this.MenuPanel = GameObject.Find("MenuPanel").GetComponent<Popup>();
+        this.menuPanelScript = GameObject.Find("MenuPanel").GetComponent<MenuPanel>();
+        this.SettingPanel = GameObject.Find("SettingPanel").GetComponent<Popup>();
+        this.KeywordPanel = GameObject.Find("KeywordPanel").GetComponent<Popup>();
+        this.LogPanel = GameObject.Find("LogPanel").GetComponent<Popup>();
+        this.logPanelScript = GameObject.Find("LogPanel").GetComponent<LogPanel>();
+        this.PopupScrollPanel = GameObject.Find("PopupScrollPanel").GetComponent<Popup>();
         Debug.Log("popup awake\t");
     }
 

@@ -131,6 +131,8 @@ public class RalvaliaGateway : MonoBehaviour {
 
 	public void GetNote () { send (command (CommandTypeList.GetNote)); }
 
+	public void GetPersonality () { send (command (CommandTypeList.GetPersonality)); }
+
 	public void RunScenario (string scenarioName) {
 		var c = command (CommandTypeList.Scenario);
 		c.scenario_name = scenarioName;
@@ -245,7 +247,7 @@ public class RalvaliaGateway : MonoBehaviour {
 	}
 
 	private void processReply (string type, string text) {
-		IDictionary reply = (IDictionary)Json.Deserialize (text);
+		IDictionary reply = Json.Deserialize (text) as IDictionary;
 		switch (type) {
 		case CommandTypeList.Talk:
 		case CommandTypeList.Free:
@@ -273,6 +275,10 @@ public class RalvaliaGateway : MonoBehaviour {
 			break;
 		case CommandTypeList.GetNote:
 			ManagerList.NoteManager.SaveNote (text);
+			ManagerList.PopupManager.PopupNote ();
+			break;
+		case CommandTypeList.GetPersonality:
+			ManagerList.PopupManager.PopupSetting (text);
 			break;
 		case CommandTypeList.Gacha:
 			var item = JsonUtility.FromJson<JsonStructList.GachaItemJSON> (text);

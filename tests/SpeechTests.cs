@@ -93,4 +93,22 @@ public class SpeechTests : GameTest
         SoundEffectManager.GetInstance().Play("ポテチ");
         Assert.Empty(Shown("SESpeaker").GetComponent<AudioSource>().Played);
     }
+
+    [Fact]
+    public void SettingsRowsSwitchSaveAndBgmStartsOrStopsTheMusicAndBackCloses()
+    {
+        EnterMain();
+        Run("UIManager.SettingButtonClicked");
+        Assert.True(player.RunUntil(() => Shown("SettingPanel") is not null, 3f));
+        var music = Shown("BackGroundMusic").GetComponent<AudioSource>();
+        Assert.True(music.IsPlaying);
+        Run("click BGM : ON", "click SE : ON", "click Voice : OFF");
+        Assert.False(music.IsPlaying);
+        Assert.Equal(new[] { 0, 0, 1 }, new[] { PlayerPrefs.GetInt("bgm", -1), PlayerPrefs.GetInt("se", -1), PlayerPrefs.GetInt("voice", -1) });
+        Assert.Contains("SettingText \"BGM : OFF\"", Host.Screen());
+        Run("click BGM : OFF");
+        Assert.True(music.IsPlaying);
+        Run("SettingPanel.onBackButtonClicked");
+        Assert.Null(Shown("SettingPanel"));
+    }
 }

@@ -50,6 +50,10 @@ public sealed partial class StandinServer
             case "get_notification":
             case "get_personal_notification":
                 return Notices(user, type == "get_notification" ? "notification" : "personal", (string)request["last_id"]);
+            case "get_personality":
+                var rows = new JsonArray(new JsonObject { ["text"] = "名前 : " + (string)user["name"], ["scenario"] = "name" });
+                foreach (var row in talk["personality"].AsArray()) rows.Add(row.DeepClone());
+                return rows;
             case "increase_coin":
             case "decrease_coin":
                 string purse = (string)request["coin_type"] == "free" ? "free_coin" : "coin";

@@ -196,7 +196,27 @@ namespace UnityEngine
             IncludeFields = true,
             NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowReadingFromString,
             TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { FieldsOnly } },
+            Converters = { new LenientString() },
         };
+
+        /// <summary>As Unity's: a string field takes a number's text, and a list or object there leaves it empty.</summary>
+        sealed class LenientString : System.Text.Json.Serialization.JsonConverter<string>
+        {
+            public override string Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+            {
+                switch (reader.TokenType)
+                {
+                    case JsonTokenType.String: return reader.GetString();
+                    case JsonTokenType.Null: return null;
+                    case JsonTokenType.Number: return System.Text.Encoding.UTF8.GetString(reader.ValueSpan);
+                    case JsonTokenType.True: return "true";
+                    case JsonTokenType.False: return "false";
+                    default: reader.Skip(); return string.Empty;
+                }
+            }
+
+            public override void Write(Utf8JsonWriter writer, string value, JsonSerializerOptions options) { writer.WriteStringValue(value); }
+        }
 
         static void FieldsOnly(JsonTypeInfo info)
         {
