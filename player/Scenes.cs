@@ -51,7 +51,6 @@ public static class Scenes
             Make("ItemManager", typeof(ItemManager));
             Make("FallingSkillManager", typeof(FallingSkillManager));
             Make("EffectManager", typeof(EffectManager));
-            Make("NoteManager", typeof(NoteManager));
             Make("AdsManager", typeof(AdsManager));
             Make("LocalScenarioManager", typeof(LocalScenarioManager), typeof(SkillChoicesManager));
             Make("FlashBackManager", typeof(FlashBackManager));
@@ -59,6 +58,12 @@ public static class Scenes
             foreach (var part in new[] { "Hitomi/Body/Neck/Head", "Hitomi/Body/RightUpperArm/RightForeArm", "Hitomi/Body/LeftUpperArm/LeftForeArm",
                 "Hitomi/Body/RightThigh/RightCalf", "Hitomi/Body/LeftThigh/LeftCalf" })
                 Make(part);
+        };
+        Host.Scenes["Keyword"] = () =>
+        {
+            Make("KeywordSetting", typeof(KeywordSetting));
+            Make("KeywordSetting/keywordInput");
+            Make("KeywordSetting/keywordCount");
         };
         Host.Scenes["Menu"] = () => Make("Menu", typeof(LoadAccountManager));
         Host.Scenes["WebView"] = () => Make("WebViewManager", typeof(WebViewManager));
@@ -113,6 +118,13 @@ public static class Scenes
             Make(canvas + "LogPanel/logText");
             Make(canvas + "KeywordPanel", typeof(KeywordPanel));
             Make(canvas + "KeywordPanel/keywordText");
+            // The diary: one page per date, each page listing the learned words.
+            Make(canvas + "Note", typeof(NoteManager));
+            Make(canvas + "Note/itemList/_itemListContent");
+            Make(canvas + "Note/_itemNode", typeof(NotePanel)).transform.localScale = new Vector3(0f, 0f, 0f);
+            foreach (var path in new[] { "_itemListContent", "_itemNode/learnedText", "_dateText", "_mainText", "_smallText1", "_smallText2" })
+                Make(canvas + "Note/_itemNode/" + path);
+            Make(canvas + "Note/_itemNode/_itemNode").transform.localScale = new Vector3(0f, 0f, 0f);
             foreach (var path in new[] { "AudioSource", "LoadingText", "ProgressBar", "DiamondConfirmPanel/useDiamondNum",
                 "DiamondConfirmPanel/diamondNum", "DiamondConfirmPanel/alertText", "ChoicePanel/choice1", "ChoicePanel/choice2",
                 "ChoicePanel/choice3", "ChoicePanel/choice4", "InputTokenPanel/tokenField", "AccountInfoPanel/accountInfo",

@@ -184,6 +184,7 @@ public class BehaviorManager : MonoBehaviour {
 
         if (KeywordSetting.IsActive)
 		{
+			ManagerList.KeywordSetting.Teach(utterance);
 			Say("へー、"+ManagerList.KeywordSetting.CurrentKeyword+"って"+utterance+"なんだね！");
 			Say("教えてくれてありがとう");
 			return;

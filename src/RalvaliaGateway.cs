@@ -321,10 +321,17 @@ public class RalvaliaGateway : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The character says the reply; with choices, they show on the choice panel once she has
-	/// said it.
+	/// The character says the reply (a scenario's lines one after another); with choices, they
+	/// show on the choice panel once she has said it.
 	/// </summary>
 	private void speak (IDictionary reply) {
+		IList lines = reply ["result"] as IList;
+		if (lines != null) {
+			foreach (object line in lines) {
+				ManagerList.BehaviorManager.Say (line.ToString ());
+			}
+			return;
+		}
 		IList choices = reply.Contains ("choices") ? reply ["choices"] as IList : null;
 		string type = string.Empty;
 		if (choices != null && choices.Count > 0) {

@@ -104,9 +104,15 @@ public abstract class GameTest : IDisposable
         return Shown(name)?.GetComponent<UnityEngine.UI.Text>().text;
     }
 
+    /// <summary>The object of that name that is on screen: active, and neither it nor a parent scaled to nothing.</summary>
     protected static GameObject Shown(string name)
     {
-        return Host.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+        return Host.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy && Visible(o.transform));
+    }
+
+    static bool Visible(Transform t)
+    {
+        return t is null || (t.localScale.x != 0f && Visible(t.parent));
     }
 
     protected static T Script<T>() where T : MonoBehaviour { return Host.FindScript<T>(); }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -73,7 +74,7 @@ public class StartTests : GameTest
     public void OldAppTransferShowsTheInputPanelAndCancelGoesToTitle()
     {
         Begin("OldAppTransfer");
-        var panel = Shown("InputPanel").transform;
+        var panel = Host.Objects.Single(o => o.name == "InputPanel").transform;
         Assert.Equal(0f, panel.localScale.x);
         Run("OldAppTransferManager.onTransferButtnClicked");
         Assert.Equal(1f, panel.localScale.x);

@@ -21,7 +21,31 @@ public sealed partial class StandinServer
         switch (type)
         {
             case "chat":
+                if (user["said"] is null) user["said"] = new JsonArray();
+                user["said"].AsArray().Add((string)request["input"]);
                 return Reply(user, (string)request["input"]);
+            case "run_scenario":
+                var script = talk["scenarios"][(string)request["scenario_name"]];
+                if (script is null) return Status("error", "unknown scenario");
+                return new JsonObject { ["status"] = "ok", ["result"] = new JsonArray(script.AsArray().Select(l => (JsonNode)Fill((string)l, user, string.Empty)).ToArray()) };
+            case "get_note":
+                // Today's page: the diary text and what the player said to her.
+                var learned = ((JsonArray)user["said"] ?? new JsonArray()).Select(t => (JsonNode)new JsonObject { ["utter"] = (string)t }).ToArray();
+                return new JsonObject
+                {
+                    ["date"] = DateTime.Now.ToString("yyyy-MM-dd"), ["main_text"] = Fill((string)talk["diary"], user, string.Empty),
+                    ["learned_texts"] = new JsonArray(learned),
+                };
+            case "get_user_token":
+                user["tmp_token"] = Guid.NewGuid().ToString("N").Substring(0, 8);
+                return new JsonObject { ["status"] = "ok", ["tmp_token"] = (string)user["tmp_token"] };
+            case "load_user_data":
+                return UserData(users.FirstOrDefault(u => u != user && (string)u["tmp_token"] == (string)request["tmp_token"]));
+            case "load_user_data_from_old_app_token":
+                return UserData(users.FirstOrDefault(u => (string)u["old_app_token"] == (string)request["tmp_token"]));
+            case "set_new_user_token":
+                user["token"] = "token-" + Guid.NewGuid().ToString("N");
+                return new JsonObject { ["status"] = "ok", ["token"] = (string)user["token"] };
             case "free":
                 var lines = talk["free"].AsArray();
                 int count = (int?)user["free_count"] ?? 0;
