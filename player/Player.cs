@@ -22,7 +22,7 @@ public class Player
     public Player()
     {
         Scenes.Register();
-        AndroidJavaObject.Register(SpeechRecognizerPlugin.JavaClassName, typeof(SpeechRecognizerPlugin));
+        AndroidJavaObject.Register(nameof(SpeechRecognizerPlugin), typeof(SpeechRecognizerPlugin));
     }
 
     public void Start(string scene = "FirstRun") { Host.Start(scene); }
@@ -78,22 +78,29 @@ public class Player
         return string.Empty;
     }
 
+    /// <summary>Clicks the shown button with that name or showing that text; "label #N" clicks the Nth of them.</summary>
     static string Click(string label)
     {
-        var button = Host.Objects.Where(o => o.activeInHierarchy && o.transform.localScale.x != 0f)
+        int n = 1;
+        var hash = label.LastIndexOf(" #");
+        if (hash > 0 && int.TryParse(label.Substring(hash + 2), out n)) label = label.Substring(0, hash);
+        var button = Host.Objects.Where(o => o.activeInHierarchy && Visible(o.transform))
             .Select(o => o.GetComponents<Button>().FirstOrDefault())
-            .FirstOrDefault(b => b is not null && (b.gameObject.name == label || ShownText(b.transform) == label));
+            .Where(b => b is not null && (b.gameObject.name == label || Shows(b.transform, label))).Skip(n - 1).FirstOrDefault();
         if (button is null) return "no shown button: " + label;
         button.onClick.Invoke();
         return string.Empty;
     }
 
-    /// <summary>The first text that the object or its children show.</summary>
-    static string ShownText(Transform t)
+    static bool Visible(Transform t) { return t is null || (t.localScale.x != 0f && Visible(t.parent)); }
+
+    /// <summary>Whether the object or one of its shown children shows that text.</summary>
+    static bool Shows(Transform t, string text)
     {
-        var text = t.gameObject.GetComponents<Text>().FirstOrDefault()?.text;
-        foreach (Transform child in t) text ??= ShownText(child);
-        return text;
+        if (t.gameObject.GetComponents<Text>().Any(x => x.text == text)) return true;
+        foreach (Transform child in t)
+            if (child.gameObject.activeSelf && Shows(child, text)) return true;
+        return false;
     }
 
     static string Invoke(string target, string rest)

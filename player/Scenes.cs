@@ -6,6 +6,13 @@ public static class Scenes
 {
     static GameObject Make(string path, params System.Type[] scripts) { return Host.Make(path, scripts); }
 
+    /// <summary>A row template, like a prefab: not shown itself; the copies that scripts make of it are scaled up.</summary>
+    static void Template(string path, params string[] parts)
+    {
+        Make(path).transform.localScale = new Vector3(0f, 0f, 0f);
+        foreach (var part in parts) Make(path + "/" + part);
+    }
+
     public static void Register()
     {
         Host.Scenes["FirstRun"] = () =>
@@ -59,6 +66,25 @@ public static class Scenes
                 "Hitomi/Body/RightThigh/RightCalf", "Hitomi/Body/LeftThigh/LeftCalf" })
                 Make(part);
         };
+        Host.Scenes["Gatya"] = () =>
+        {
+            Make("GatyaManager", typeof(GatyaManager), typeof(GatyaType), typeof(GachaSceneObserver));
+            Make("SESpeaker", typeof(SoundEffectManager));
+            foreach (var path in new[] { "gatya", "ball", "toggle", "gatyaType0", "gatyaType1", "gatyaType2", "SceneBackButton",
+                "gatyaTypeView", "gatyaTypeText", "GachaItemView/itemRank", "GachaItemView/itemName", "GachaItemView/itemImage" })
+                Make(path);
+            Make("flashLay", typeof(Popup));
+            Make("GachaItemView", typeof(ItemView));
+        };
+        Host.Scenes["shop"] = () =>
+        {
+            Make("ShopItemManager", typeof(ShopItemManager));
+            foreach (var path in new[] { "shopItemName", "shopRankName", "fittingButton/Text", "rankText",
+                "ShopItemManager/ItemList/_itemListContent", "ShopItemManager/CategoryList/_categoryListContent" })
+                Make(path);
+            Template("ShopItemManager/_itemNode", "itemImage", "overLay");
+            Template("ShopItemManager/_categoryNode", "categoryImage", "categoryText");
+        };
         Host.Scenes["Keyword"] = () =>
         {
             Make("KeywordSetting", typeof(KeywordSetting));
@@ -111,20 +137,34 @@ public static class Scenes
             Make(canvas + "MenuPanel/ItemList");
             Make(canvas + "SettingPanel", typeof(SettingPanel));
             Make(canvas + "SettingPanel/ItemList/_itemListContent");
-            Make(canvas + "SettingPanel/_itemNode/SettingText");
-            // A row template, like a prefab: not shown itself; its copies are scaled up.
-            Make(canvas + "SettingPanel/_itemNode").transform.localScale = new Vector3(0f, 0f, 0f);
+            Template(canvas + "SettingPanel/_itemNode", "SettingText");
             Make(canvas + "LogPanel", typeof(LogPanel));
             Make(canvas + "LogPanel/logText");
             Make(canvas + "KeywordPanel", typeof(KeywordPanel));
             Make(canvas + "KeywordPanel/keywordText");
+            // The diamond shop: a row per product, then the seller notice row.
+            Make(canvas + "DiamondPanel", typeof(DiamondPanel));
+            Make(canvas + "DiamondPanel/diamondNum");
+            Make(canvas + "DiamondPanel/ItemList/_itemListContent");
+            Template(canvas + "DiamondPanel/_itemNode", "diamondNum", "price");
+            Template(canvas + "DiamondPanel/_settingNode", "SettingText");
+            // The owned items: rows of three buttons, skins or items.
+            Make(canvas + "HitomisPanel", typeof(HitomisListManager));
+            Make(canvas + "HitomisPanel/hitomiButton/Text");
+            Make(canvas + "HitomisPanel/itemButton/Text");
+            Make(canvas + "HitomisPanel/indexText");
+            Make(canvas + "HitomisPanel/ItemList/_baseListContent");
+            Template(canvas + "HitomisPanel/_itemNode", "itemName", "itemImage");
+            Template(canvas + "HitomisPanel/_baseNode");
+            foreach (var button in new[] { "itemButton1", "itemButton2", "itemButton3" })
+                foreach (var part in new[] { "overlay", "count", "itemName", "itemImage" })
+                    Make(canvas + "HitomisPanel/_baseNode/" + button + "/" + part);
             // The diary: one page per date, each page listing the learned words.
             Make(canvas + "Note", typeof(NoteManager));
             Make(canvas + "Note/itemList/_itemListContent");
-            Make(canvas + "Note/_itemNode", typeof(NotePanel)).transform.localScale = new Vector3(0f, 0f, 0f);
-            foreach (var path in new[] { "_itemListContent", "_itemNode/learnedText", "_dateText", "_mainText", "_smallText1", "_smallText2" })
-                Make(canvas + "Note/_itemNode/" + path);
-            Make(canvas + "Note/_itemNode/_itemNode").transform.localScale = new Vector3(0f, 0f, 0f);
+            Template(canvas + "Note/_itemNode", "_itemListContent", "_dateText", "_mainText", "_smallText1", "_smallText2");
+            Make(canvas + "Note/_itemNode", typeof(NotePanel));
+            Template(canvas + "Note/_itemNode/_itemNode", "learnedText");
             foreach (var path in new[] { "AudioSource", "LoadingText", "ProgressBar", "DiamondConfirmPanel/useDiamondNum",
                 "DiamondConfirmPanel/diamondNum", "DiamondConfirmPanel/alertText", "ChoicePanel/choice1", "ChoicePanel/choice2",
                 "ChoicePanel/choice3", "ChoicePanel/choice4", "InputTokenPanel/tokenField", "AccountInfoPanel/accountInfo",

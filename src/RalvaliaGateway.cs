@@ -299,7 +299,11 @@ public class RalvaliaGateway : MonoBehaviour {
 			commitCoins (JsonUtility.FromJson<JsonStructList.ReplyJSON> (text));
 			break;
 		case CommandTypeList.CheckUserToken:
-			ManagerList.IAPManager.BuyDiamond ();
+			if (reply ["status"].ToString () == "ok") {
+				ManagerList.IAPManager.BuyDiamond ();
+			} else {
+				ManagerList.PopupManager.PopupError ();
+			}
 			break;
 		case CommandTypeList.VerifyIAP:
 			ManagerList.IAPManager.ConfirmPendingPurchase (reply ["transaction_id"].ToString ());

@@ -23,16 +23,16 @@ public class GatewayTests : GameTest
         PlayerPrefs.SetString("user_id", "1001");
         PlayerPrefs.SetString("user_token", "token-1001");
         UserItemList.LoadUserItemList();
-        UserItemList.AddUserItem("skin_school");
-        UserItemList.AddUserItem("hane_black");
+        UserItemList.AddUserItem("hitomi.skins.school");
+        UserItemList.AddUserItem("hitomi.items.hane_black");
         UserSkillList.DeleteAllSkill();
         UserSkillList.AddSkill("LuckyItem");
         EnterMain();
         Assert.True(player.RunUntil(() => server.Requests.Contains("game.php incorrect_skill"), 5f));
         Assert.Contains("game.php game_param", server.Requests);
         Assert.Contains("game.php incorrect_item", server.Requests);
-        Assert.True(UserItemList.Contains("ribbon_red"));
-        Assert.False(UserItemList.Contains("hane_black"));
+        Assert.True(UserItemList.Contains("hitomi.items.mimi_cat"));
+        Assert.False(UserItemList.Contains("hitomi.items.hane_black"));
         Assert.Empty(UserSkillList.GetSkillList());
         Assert.Null(Shown("DisablePanel"));
     }

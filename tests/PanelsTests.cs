@@ -123,7 +123,7 @@ public class PanelsTests : GameTest
         Assert.Equal("1001", PlayerPrefs.GetString("user_id"));
         Assert.Equal("たろう", PlayerPrefs.GetString("user_name"));
         Assert.Equal(5, DiamondManager.Instance.GetNum());
-        Assert.True(UserItemList.Contains("ribbon_red"));
+        Assert.True(UserItemList.Contains("hitomi.items.mimi_cat"));
         Assert.True(player.RunUntil(() => PlayerPrefs.GetString("user_token") != "token-1001", 3f));
     }
 

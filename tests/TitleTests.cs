@@ -15,9 +15,9 @@ public class TitleTests : GameTest
         Assert.True(player.RunUntil(StartShown, 20f));
         Assert.Equal(3, PlayerPrefs.GetInt("item_revision", -1));
         var ids = PrefsUtility.LoadList<string>("all_item_id_list");
-        Assert.Equal(7, ids.Count);
-        Assert.True(HitomiSkin.IsSkin("skin_school"));
-        Assert.Equal(AxisMap.Head, HitomiItem.GetInstance("ribbon_red").Parent);
+        Assert.Equal(9, ids.Count);
+        Assert.True(HitomiSkin.IsSkin("hitomi.skins.school"));
+        Assert.Equal(AxisMap.Head, HitomiItem.GetInstance("hitomi.items.mimi_cat").Parent);
         Assert.Null(Shown("ProgressBar"));
 
         Run("Title.OnScreenClicked");
@@ -35,7 +35,7 @@ public class TitleTests : GameTest
         Assert.True(player.RunUntil(StartShown, 20f));
         Assert.Contains("game_data.php check_item_revision", server.Requests);
         Assert.DoesNotContain("game_data.php get_all_item_id", server.Requests);
-        Assert.True(HitomiSkin.IsSkin("skin_dress"));
+        Assert.True(HitomiSkin.IsSkin("hitomi.skins.dress"));
     }
 
     [Fact]

@@ -78,6 +78,25 @@ public sealed partial class StandinServer
                 var rows = new JsonArray(new JsonObject { ["text"] = "名前 : " + (string)user["name"], ["scenario"] = "name" });
                 foreach (var row in talk["personality"].AsArray()) rows.Add(row.DeepClone());
                 return rows;
+            case "draw_item":
+                return Draw(user, (string)request["draw_type"]);
+            case "sell_item":
+                var owned = user["items"].AsObject();
+                string sold = (string)request["item_id"];
+                if (owned[sold] is null || (int)owned[sold] == 0) return Status("error", "not owned");
+                owned[sold] = (int)owned[sold] - 1;
+                return Status("ok", sold);
+            case "check_token":
+                return Status((string)request["token"] == (string)user["token"] ? "ok" : "error", "token");
+            case "verify_iap":
+                return Verify(user, (string)request["receipt"]);
+            case "set_user_set_item":
+                user["look"] = new JsonObject
+                {
+                    ["skin_id"] = (string)request["skin_id"], ["head_item_id"] = (string)request["head_item_id"],
+                    ["body_item_id"] = (string)request["body_item_id"], ["age"] = (string)request["age"],
+                };
+                return Status("ok", "look");
             case "increase_coin":
             case "decrease_coin":
                 string purse = (string)request["coin_type"] == "free" ? "free_coin" : "coin";
@@ -128,6 +147,49 @@ public sealed partial class StandinServer
             return (JsonNode)notice;
         });
         return new JsonObject { ["notification"] = new JsonArray(newer.ToArray()) };
+    }
+
+    readonly Random random = new Random();
+
+    /// <summary>
+    /// A draw of that type: its price is taken (paid coins first), and an item of one of its ranks, picked at random
+    /// from the catalogue, is the user's.
+    /// </summary>
+    JsonNode Draw(JsonObject user, string drawType)
+    {
+        var draw = catalogue["draws"][drawType] ?? throw new InvalidOperationException("unknown draw type " + drawType);
+        int price = (int)draw["price"], paid = (int)user["coin"], free = (int)user["free_coin"];
+        if (paid + free < price) return Status("error", "ダイアモンドが足りません。");
+        int fromPaid = Math.Min(paid, price);
+        user["coin"] = paid - fromPaid;
+        user["free_coin"] = free - (price - fromPaid);
+        var ranks = draw["ranks"].AsArray().Select(r => (string)r).ToList();
+        var pool = Items().Where(i => ranks.Contains((string)i["rank"])).ToList();
+        var item = pool[random.Next(pool.Count)];
+        var owned = user["items"].AsObject();
+        string id = (string)item["item_id"];
+        owned[id] = ((int?)owned[id] ?? 0) + 1;
+        var reply = Coins(user);
+        foreach (var key in new[] { "item_id", "type", "name", "rank" }) reply[key] = (string)item[key];
+        return reply;
+    }
+
+    /// <summary>A store receipt: its transaction is taken once, and the pack's paid and free coins are the user's.</summary>
+    JsonNode Verify(JsonObject user, string receipt)
+    {
+        var data = JsonNode.Parse(receipt).AsObject();
+        string transaction = (string)data["TransactionID"], product = (string)data["ProductID"];
+        if (user["transactions"] is null) user["transactions"] = new JsonArray();
+        var done = user["transactions"].AsArray();
+        if (transaction is null || done.Any(t => (string)t == transaction)) return Status("error", "receipt already used");
+        var pack = catalogue["packs"].AsObject().FirstOrDefault(p => product.EndsWith(p.Key)).Value
+            ?? throw new InvalidOperationException("unknown product " + product);
+        done.Add(transaction);
+        user["coin"] = (int)user["coin"] + (int)pack[0];
+        user["free_coin"] = (int)user["free_coin"] + (int)pack[1];
+        var reply = Coins(user);
+        reply["transaction_id"] = transaction;
+        return reply;
     }
 
     /// <summary>The user's paid and free coins after a change.</summary>

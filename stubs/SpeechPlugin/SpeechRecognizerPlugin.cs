@@ -5,7 +5,6 @@ using UnityEngine;
 
 public class SpeechRecognizerPlugin
 {
-    public const string JavaClassName = "com.melvino.speechrecognitionlibrary.SpeechRecognizerPlugin";
     static readonly SpeechRecognizerPlugin instance = new SpeechRecognizerPlugin();
     static string heard;
 

@@ -1,5 +1,6 @@
 // Engine stand-in (not Unity): Java plugins reached through AndroidJavaClass are stand-in classes registered by
-// their Java class name; a plugin calls back to a named GameObject through the engine's message.
+// their Java class's simple name (the part after the package); a plugin calls back to a named GameObject through the
+// engine's message.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,11 +16,11 @@ namespace UnityEngine
 
         internal AndroidJavaObject(Type type, object instance) { this.type = type; this.instance = instance; }
 
-        public static void Register(string javaClassName, Type plugin) { plugins[javaClassName] = plugin; }
+        public static void Register(string simpleClassName, Type plugin) { plugins[simpleClassName] = plugin; }
 
         internal static Type Lookup(string javaClassName)
         {
-            if (plugins.TryGetValue(javaClassName, out var type)) return type;
+            if (plugins.TryGetValue(javaClassName.Substring(javaClassName.LastIndexOf('.') + 1), out var type)) return type;
             throw new InvalidOperationException("java.lang.ClassNotFoundException: " + javaClassName);
         }
 

@@ -9,8 +9,10 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name { get; set; }
+        string objectName;
         internal bool destroyed;
+
+        public virtual string name { get { return objectName; } set { objectName = value; } }
 
         public static bool operator ==(Object a, Object b)
         {
@@ -133,7 +135,6 @@ namespace UnityEngine
                 if (components.All(c => !r.type.IsInstanceOfType(c))) AddComponent(r.type);
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;
-            component.name = name;
             components.Add(component);
             if (component is MonoBehaviour mb)
             {
@@ -160,6 +161,9 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
+
+        /// <summary>As Unity's: a component's name is its object's.</summary>
+        public override string name { get { return gameObject?.name; } set { gameObject.name = value; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
     }
 
