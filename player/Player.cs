@@ -1,6 +1,7 @@
 // The host's part: runs the game's frames and carries out the commands that stand in for the touch screen.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,23 +13,39 @@ public class Player
         "input <object> <text>     put text into the InputField of an object\n" +
         "click <text or object>    click the shown button that shows that text (or has that name)\n" +
         "key <KeyCode>             press a key for one frame (Escape: the Android back key)\n" +
+        "touch <collider>          press on the named collider of the character (e.g. Head, Body, Secret)\n" +
+        "drag <dx> <dy>            move the pressed finger by that offset\n" +
+        "release                   lift the finger\n" +
+        "tap <collider>            press and lift; doubletap <collider> taps twice\n" +
+
         "say [text]                speak to the speech recognizer (nothing: silence)\n" +
         "wait <seconds>            let that much game time pass before the next command\n" +
         "screen                    print the active objects and the text they show\n" +
         "quit                      quit the game";
 
     float waitUntil;
+    /// <summary>Touch steps, one a frame, as a finger gives them.</summary>
+    readonly Queue<Action> touchSteps = new Queue<Action>();
 
     public Player()
     {
         Scenes.Register();
         AndroidJavaObject.Register(nameof(SpeechRecognizerPlugin), typeof(SpeechRecognizerPlugin));
+        // The game's animator controllers go back to "NotPlaying" when a clip ends (AnimationManager waits for it).
+        Animator.EndState = "NotPlaying";
     }
 
     public void Start(string scene = "FirstRun") { Host.Start(scene); }
 
     /// <summary>True while a wait command holds the next command back.</summary>
-    public bool Waiting { get { return Time.time < waitUntil; } }
+    public bool Waiting { get { return Time.time < waitUntil || touchSteps.Count > 0; } }
+
+    /// <summary>Runs one frame, with the next touch step; without dt it lasts the real time since the last one.</summary>
+    public void Frame(float? dt = null)
+    {
+        if (touchSteps.Count > 0) touchSteps.Dequeue()();
+        Host.Frame(dt);
+    }
 
     /// <summary>Runs frames of dt game seconds until the condition holds; false if maxSeconds of game time pass first.</summary>
     public bool RunUntil(Func<bool> condition, float maxSeconds, float dt = 0.05f)
@@ -37,7 +54,7 @@ public class Player
         while (!condition())
         {
             if (Time.time >= end || Host.QuitRequested) return false;
-            Host.Frame(dt);
+            Frame(dt);
         }
         return true;
     }
@@ -60,12 +77,47 @@ public class Player
             case "key": UnityEngine.Input.KeysDown.Add(Enum.Parse<KeyCode>(rest)); return string.Empty;
             case "quit": Application.Quit(); return string.Empty;
             case "say": SpeechRecognizerPlugin.Say(rest); return string.Empty;
+            case "touch": output = Touch(rest); break;
+            case "drag":
+                var d = rest.Split(' ').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                touchSteps.Enqueue(() => UnityEngine.Input.mousePosition = new Vector3(UnityEngine.Input.mousePosition.x + d[0], UnityEngine.Input.mousePosition.y + d[1], 0f));
+                return string.Empty;
+            case "release": touchSteps.Enqueue(Release); return string.Empty;
+            case "tap": output = Touch(rest); touchSteps.Enqueue(Release); break;
+            case "doubletap": output = Touch(rest); touchSteps.Enqueue(Release); Touch(rest); touchSteps.Enqueue(Release); break;
+
             case "input": output = SetInputField(rest); break;
             case "click": output = Click(rest); break;
             default: output = parts[0].Contains('.') ? Invoke(parts[0], rest) : "unknown command: " + line; break;
         }
         if (output.Length > 0) Console.WriteLine(output.TrimEnd());
         return output;
+    }
+
+    static bool Fits(Type type, string value)
+    {
+        try { Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture); return true; }
+        catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) { return false; }
+    }
+
+    /// <summary>A press on the named collider: the engine's point test answers with it (the geometry is not written).</summary>
+    string Touch(string name)
+    {
+        var target = Host.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+        if (target is null) return "no collider: " + name;
+        touchSteps.Enqueue(() =>
+        {
+            Physics2D.Touched = target.GetComponent<Collider2D>();
+            UnityEngine.Input.mousePosition = target.transform.position;
+            UnityEngine.Input.MouseDown = UnityEngine.Input.MouseHeld = true;
+        });
+        return string.Empty;
+    }
+
+    static void Release()
+    {
+        UnityEngine.Input.MouseUp = true;
+        UnityEngine.Input.MouseHeld = false;
     }
 
     static string SetInputField(string rest)
@@ -114,7 +166,9 @@ public class Player
         int Required(System.Reflection.MethodInfo m) => m.GetParameters().Count(p => !p.HasDefaultValue);
         var method = script.GetType().GetMethods()
             .Where(m => m.Name == methodName && !m.IsStatic && Required(m) <= Math.Max(args.Length, 1) && m.GetParameters().Length >= Math.Min(args.Length, 1))
-            .OrderBy(m => m.GetParameters().Length == args.Length ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault();
+            .OrderBy(m => m.GetParameters().Length == args.Length ? 0 : 1).ThenBy(m => m.GetParameters().Length)
+            .ThenBy(m => m.GetParameters().Zip(args, (p, a) => Fits(p.ParameterType, a) ? 0 : 1).Sum()).ThenBy(m => m.GetParameters().Count(p => p.ParameterType == typeof(string)))
+            .FirstOrDefault();
         if (method is null) return "no public method for these arguments: " + target;
         var parameters = method.GetParameters();
         if (parameters.Length > 0 && Required(method) <= 1 && parameters[0].ParameterType == typeof(string) && args.Length > parameters.Length)

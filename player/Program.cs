@@ -23,7 +23,7 @@ public static class Program
         {
             while (!player.Waiting && lines.TryTake(out var line)) player.Execute(line);
             if (lines.IsCompleted && !player.Waiting) Application.Quit();
-            Host.Frame();
+            player.Frame();
             Thread.Sleep(16);
         }
         return 0;

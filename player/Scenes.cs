@@ -60,9 +60,16 @@ public static class Scenes
             Make("EffectManager", typeof(EffectManager));
             Make("AdsManager", typeof(AdsManager));
             Make("LocalScenarioManager", typeof(LocalScenarioManager), typeof(SkillChoicesManager));
-            Make("FlashBackManager", typeof(FlashBackManager));
             Make("SESpeaker", typeof(SoundEffectManager));
-            foreach (var part in new[] { "Hitomi/Body/Neck/Head", "Hitomi/Body/RightUpperArm/RightForeArm", "Hitomi/Body/LeftUpperArm/LeftForeArm",
+            Make("FrontCanvas");
+            // The questionnaire's answer form and its backdrop are shown by scaling them up.
+            Template("QuestionAnswer", "Question", "AnswerInput");
+            Template("BackGround");
+            Template("FallingSkillManager/SkillBall");
+            Template("FallingSkillManager/DiamondBall");
+            Make("FallingSkillManager/SkillBall", typeof(SkillBallScript));
+            Make("FallingSkillManager/DiamondBall", typeof(SkillBallScript));
+            foreach (var part in new[] { "Hitomi/Body/Secret", "Hitomi/Body/Neck/Head", "Hitomi/Body/RightUpperArm/RightForeArm", "Hitomi/Body/LeftUpperArm/LeftForeArm",
                 "Hitomi/Body/RightThigh/RightCalf", "Hitomi/Body/LeftThigh/LeftCalf" })
                 Make(part);
         };
@@ -131,6 +138,8 @@ public static class Scenes
                 "SkillDebugPanel", "NetworkAlertPanel", "NotificationPanel" })
                 Make(canvas + panel, typeof(Popup));
             Make(canvas + "BlackoutOverlay", typeof(Overlay));
+            Make(canvas + "flashBack", typeof(FlashBackManager));
+            Make(canvas + "flashBack/flashText");
             foreach (var panel in new[] { "MenuPanel", "SettingPanel", "KeywordPanel", "LogPanel", "PopupScrollPanel" })
                 Make(canvas + panel, typeof(Popup));
             Make(canvas + "MenuPanel", typeof(MenuPanel));

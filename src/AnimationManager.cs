@@ -527,8 +527,9 @@ public class AnimationManager : MonoBehaviour {
 
 	public void PlayAnimationForce (string animationName)
 	{
+		// A gesture first resets the pose, which removes the Animator, so it is put back here.
 		if (HitomiAnimator == null) {
-			return;
+			AddAnimator ();
 		}
 
 		StartCoroutine (waitForAnimation (() => {

@@ -336,6 +336,9 @@ public class RalvaliaGateway : MonoBehaviour {
 			}
 			return;
 		}
+		if (reply.Contains ("news_link")) {
+			ManagerList.UIManager.SetNewsInfo (reply ["news_link"].ToString ());
+		}
 		IList choices = reply.Contains ("choices") ? reply ["choices"] as IList : null;
 		string type = string.Empty;
 		if (choices != null && choices.Count > 0) {

@@ -7,17 +7,6 @@ using Xunit;
 /// <summary>Diamonds through the server: gacha, the diamond shop with the billing stand-in, owned items, dress-up.</summary>
 public class EconomyTests : GameTest
 {
-    /// <summary>Plays the returning user 1001, who has 5 free diamonds on the server and on the device.</summary>
-    void EnterAsTaro()
-    {
-        PlayerPrefs.SetString("user_id", "1001");
-        PlayerPrefs.SetString("user_token", "token-1001");
-        PlayerPrefs.SetInt("free_diamond", 5);
-        EnterMain();
-        Assert.True(player.RunUntil(() => server.Requests.Contains("game.php free"), 5f));
-        player.RunFor(1f);
-    }
-
     [Fact]
     public void AGachaDrawSpendsTheDiamondsAndRevealsTheOwnedItem()
     {

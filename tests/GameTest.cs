@@ -83,6 +83,18 @@ public abstract class GameTest : IDisposable
         Assert.Equal("Main", Host.ActiveScene);
     }
 
+    /// <summary>Plays the returning user 1001, who has 5 free diamonds on the server and on the device.</summary>
+    protected void EnterAsTaro()
+    {
+        PlayerPrefs.SetString("user_id", "1001");
+        PlayerPrefs.SetString("user_token", "token-1001");
+        PlayerPrefs.SetInt("free_diamond", 5);
+        EnterMain();
+
+        Assert.True(player.RunUntil(() => server.Requests.Contains("game.php free"), 5f));
+        player.RunFor(1f);
+    }
+
     /// <summary>Runs until the character's speech bubble shows the whole line.</summary>
     protected bool Says(string line, float seconds = 15f)
     {

@@ -52,6 +52,23 @@ public sealed partial class StandinServer
                 user["free_count"] = count + 1;
                 return new JsonObject { ["status"] = "ok", ["result"] = Fill((string)lines[count % lines.Count], user, string.Empty) };
             case "game_param":
+                user["state"] = (string)request["state"];
+                // The start of a session brings the questions that others left for this user, not yet answered.
+                var answered = ((JsonArray)user["answered"] ?? new JsonArray()).Select(a => (string)a).ToList();
+                var open = talk["questions"].AsArray().Where(q => !answered.Contains((string)q["question_id"])).Select(q => q.DeepClone()).ToArray();
+                var param = Coins(user);
+                param["questions"] = new JsonArray(open);
+                param["answers"] = new JsonArray();
+                return param;
+            case "add_answer":
+                if (user["answered"] is null) user["answered"] = new JsonArray();
+                user["answered"].AsArray().Add((string)request["question_id"]);
+                if (user["answers"] is null) user["answers"] = new JsonObject();
+                user["answers"][(string)request["question_id"]] = (string)request["answer"];
+                return Status("ok", (string)request["question_id"]);
+            case "set_max_hp":
+                user["max_hp"] = int.Parse((string)request["max_hp"]);
+                return Status("ok", (string)request["max_hp"]);
             case "change_state":
                 user["state"] = (string)request["state"];
                 return Status("ok", (string)request["state"]);
@@ -128,6 +145,7 @@ public sealed partial class StandinServer
         var rule = talk["rules"].AsArray().FirstOrDefault(r => r["words"].AsArray().Any(w => input.Contains((string)w)));
         var reply = new JsonObject { ["status"] = "ok", ["result"] = Fill((string)(rule?["reply"] ?? talk["default"]), user, input) };
         if (rule?["choices"] is JsonNode choices) reply["choices"] = choices.DeepClone();
+        if (rule?["news_link"] is JsonNode news) reply["news_link"] = news.DeepClone();
         return reply;
     }
 

@@ -95,6 +95,12 @@ public sealed partial class StandinServer : IDisposable
             status = e.Message == "server error" ? 500 : 400;
             reply = Encoding.UTF8.GetBytes(e.Message);
         }
+        catch (Exception e)
+        {
+            Console.Error.WriteLine("server stand-in: " + e);
+            status = 500;
+            reply = Encoding.UTF8.GetBytes(e.Message);
+        }
         context.Response.StatusCode = status;
         context.Response.OutputStream.Write(reply);
         context.Response.Close();

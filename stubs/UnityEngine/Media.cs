@@ -65,8 +65,25 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        /// <summary>The state last asked to play.</summary>
-        public string State { get; private set; }
+        /// <summary>
+        /// Set by the host: the state that the game's controllers return to when a clip ends. Nothing is played, so
+        /// a clip lasts ClipLength seconds of game time.
+        /// </summary>
+        public static string EndState;
+        public static float ClipLength = 1f;
+        /// <summary>A new Animator starts in the controllers' resting state.</summary>
+        string state = EndState;
+        float endTime;
+
+        /// <summary>The state playing now: the one last asked for, or EndState once its clip is over.</summary>
+        public string State
+        {
+            get
+            {
+                if (EndState is not null && state is not null && Time.time >= endTime) state = EndState;
+                return state;
+            }
+        }
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
@@ -85,8 +102,13 @@ namespace UnityEngine
             }
         }
 
-        public void Play(string stateName) { State = stateName; }
-        public void Stop() { State = null; }
+        public void Play(string stateName)
+        {
+            state = stateName;
+            endTime = Time.time + ClipLength;
+        }
+
+        public void Stop() { state = null; }
     }
 
     public sealed class Animation : Behaviour
