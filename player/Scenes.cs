@@ -59,7 +59,7 @@ public static class Scenes
             Make("FallingSkillManager", typeof(FallingSkillManager));
             Make("EffectManager", typeof(EffectManager));
             Make("AdsManager", typeof(AdsManager));
-            Make("LocalScenarioManager", typeof(LocalScenarioManager), typeof(SkillChoicesManager));
+            Make("LocalScenarioManager", typeof(LocalScenarioManager), typeof(SkillChoicesManager), typeof(MapScenarioExecuter));
             Make("SESpeaker", typeof(SoundEffectManager));
             Make("FrontCanvas");
             // The questionnaire's answer form and its backdrop are shown by scaling them up.
@@ -168,6 +168,15 @@ public static class Scenes
             foreach (var button in new[] { "itemButton1", "itemButton2", "itemButton3" })
                 foreach (var part in new[] { "overlay", "count", "itemName", "itemImage" })
                     Make(canvas + "HitomisPanel/_baseNode/" + button + "/" + part);
+            // The skills: rows of three buttons, normal or rare.
+            Make(canvas + "SkillPanel", typeof(SkillListManager));
+            Make(canvas + "SkillPanel/itemList/_baseListContent");
+            Make(canvas + "SkillPanel/normalButton/Text");
+            Make(canvas + "SkillPanel/rareButton/Text");
+            Template(canvas + "SkillPanel/_baseNode");
+            foreach (var button in new[] { "itemButton1", "itemButton2", "itemButton3" })
+                foreach (var part in new[] { "overlay", "itemName" })
+                    Make(canvas + "SkillPanel/_baseNode/" + button + "/" + part);
             // The diary: one page per date, each page listing the learned words.
             Make(canvas + "Note", typeof(NoteManager));
             Make(canvas + "Note/itemList/_itemListContent");

@@ -147,6 +147,7 @@ public class MapScenarioModel
                         break;
                     case "Group":
                         groupName = value;
+                        groupScenario_dic[groupName] = new List<string>();
                         gStruct = new GroupStructForParse(groupName);
                         break;
                     case "EndGroup":

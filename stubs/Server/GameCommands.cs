@@ -95,6 +95,16 @@ public sealed partial class StandinServer
                 var rows = new JsonArray(new JsonObject { ["text"] = "名前 : " + (string)user["name"], ["scenario"] = "name" });
                 foreach (var row in talk["personality"].AsArray()) rows.Add(row.DeepClone());
                 return rows;
+            case "add_skill":
+                int have = (int)user["coin"] + (int)user["free_coin"];
+                if (have < 5) return Status("error", "ダイアモンドが足りません。");
+                int paidPart = Math.Min((int)user["coin"], 5);
+                user["coin"] = (int)user["coin"] - paidPart;
+                user["free_coin"] = (int)user["free_coin"] - (5 - paidPart);
+                user["skills"].AsArray().Add((string)request["skill_name"]);
+                var added = Coins(user);
+                added["skill_name"] = (string)request["skill_name"];
+                return added;
             case "draw_item":
                 return Draw(user, (string)request["draw_type"]);
             case "sell_item":

@@ -18,7 +18,7 @@ public sealed partial class StandinServer : IDisposable
         "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 
     readonly HttpListener listener = new HttpListener();
-    readonly JsonObject catalogue, talk, notices;
+    readonly JsonObject catalogue, talk, notices, skills;
     readonly List<JsonObject> users;
     readonly object gate = new object();
 
@@ -43,6 +43,7 @@ public sealed partial class StandinServer : IDisposable
         catalogue = Data("catalogue.json");
         talk = Data("talk.json");
         notices = Data("notifications.json");
+        skills = Data("skills.json");
         users = Data("users.json")["users"].AsArray().Select(u => u.AsObject()).ToList();
         if (port == 0)
         {
@@ -137,10 +138,19 @@ public sealed partial class StandinServer : IDisposable
                 };
             case "get_all_item_id":
                 return new JsonArray(Items().Select(i => (JsonNode)(string)i["item_id"]).ToArray());
+            case "get_skill_by_skill_type":
+                return new JsonArray(Skills().Where(s => (string)s["skill_type"] == (string)request["skill_type"])
+                    .Select(s => (JsonNode)new JsonObject { ["skill_name"] = (string)s["skill_name"] }).ToArray());
+            case "get_local_skill_content":
+                // A skill it does not hold comes back with no name.
+                var skill = Skills().FirstOrDefault(s => (string)s["skill_name"] == (string)request["skill_name"]);
+                return skill?.DeepClone() ?? new JsonObject { ["skill_name"] = null, ["skill_type"] = null, ["content"] = null };
             default:
                 throw new InvalidOperationException("unknown game_data type " + request["type"]);
         }
     }
+
+    IEnumerable<JsonObject> Skills() { return skills["skills"].AsArray().Select(s => s.AsObject()); }
 
     IEnumerable<JsonObject> Items() { return catalogue["items"].AsArray().Select(i => i.AsObject()); }
 

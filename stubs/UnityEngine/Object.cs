@@ -107,19 +107,23 @@ namespace UnityEngine
             return placeholder || (sceneObject && type.Assembly == typeof(Object).Assembly);
         }
 
+        /// <summary>
+        /// The object's own component, else an active child's; an object that the unwritten scene holds gets a blank
+        /// one only when it has none anywhere below, so that a closed panel's text is still the one that is written.
+        /// </summary>
         public T GetComponentInChildren<T>()
         {
-            var found = FindInChildren(typeof(T));
+            var found = FindInChildren(typeof(T), true) ?? FindInChildren(typeof(T), false);
             return (T)(object)(found ?? (CanMakeBlank(typeof(T)) ? AddComponent(typeof(T)) : null));
         }
 
-        Component FindInChildren(Type type)
+        Component FindInChildren(Type type, bool activeOnly)
         {
-            if (!activeInHierarchy) return null;
             foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             foreach (var child in transform.children)
             {
-                var found = child.gameObject.FindInChildren(type);
+                if (activeOnly && !child.gameObject.active) continue;
+                var found = child.gameObject.FindInChildren(type, activeOnly);
                 if (found is not null) return found;
             }
             return null;
