@@ -53,7 +53,8 @@ public static class PrefsUtility {
 	}
 
 	/// <summary>
-	/// 保存データとして想定している型(基本型・文字列・ジェネリックコレクション)とゲーム自身の保存用の型以外の復元を拒否する
+	/// 保存データとして想定している型(基本型・文字列・ジェネリックコレクション)以外の復元を拒否する
+	/// The game's own serializable types (the chat log, the diary) are saved data too.
 	/// </summary>
 	private sealed class CollectionOnlyBinder : SerializationBinder {
 		/// <summary>

@@ -73,6 +73,13 @@ public class PanelsTests : GameTest
     }
 
     [Fact]
+    public void SavedDataRefusesTypesThatAreNotTheGamesOwnOrInItsList()
+    {
+        PrefsUtility.SaveList("versions", new System.Collections.Generic.List<System.Version> { new System.Version(1, 0) });
+        Assert.Throws<System.Runtime.Serialization.SerializationException>(() => PrefsUtility.LoadList<System.Version>("versions"));
+    }
+
+    [Fact]
     public void TheDiaryKeepsOnePagePerDateWithItsLearnedWordsAndRunsTheDiaryScenario()
     {
         EnterMain();
