@@ -19,6 +19,7 @@ public class Player
         "tap <collider>            press and lift; doubletap <collider> taps twice\n" +
 
         "say [text]                speak to the speech recognizer (nothing: silence)\n" +
+        "pause / resume            the app goes to the background and comes back (OnApplicationPause)\n" +
         "wait <seconds>            let that much game time pass before the next command\n" +
         "screen                    print the active objects and the text they show\n" +
         "quit                      quit the game";
@@ -76,6 +77,8 @@ public class Player
             case "wait": waitUntil = Time.time + float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture); return string.Empty;
             case "key": UnityEngine.Input.KeysDown.Add(Enum.Parse<KeyCode>(rest)); return string.Empty;
             case "quit": Application.Quit(); return string.Empty;
+            case "pause": Host.SendPause(true); return string.Empty;
+            case "resume": Host.SendPause(false); return string.Empty;
             case "say": SpeechRecognizerPlugin.Say(rest); return string.Empty;
             case "touch": output = Touch(rest); break;
             case "drag":
