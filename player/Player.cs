@@ -147,7 +147,8 @@ public class Player
         return string.Empty;
     }
 
-    static bool Visible(Transform t) { return t is null || (t.localScale.x != 0f && Visible(t.parent)); }
+    /// <summary>On screen as far as scale goes: neither the object nor a parent is scaled to nothing.</summary>
+    public static bool Visible(Transform t) { return t is null || (t.localScale.x != 0f && Visible(t.parent)); }
 
     /// <summary>Whether the object or one of its shown children shows that text.</summary>
     static bool Shows(Transform t, string text)

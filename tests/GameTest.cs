@@ -119,12 +119,7 @@ public abstract class GameTest : IDisposable
     /// <summary>The object of that name that is on screen: active, and neither it nor a parent scaled to nothing.</summary>
     protected static GameObject Shown(string name)
     {
-        return Host.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy && Visible(o.transform));
-    }
-
-    static bool Visible(Transform t)
-    {
-        return t is null || (t.localScale.x != 0f && Visible(t.parent));
+        return Host.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy && Player.Visible(o.transform));
     }
 
     protected static T Script<T>() where T : MonoBehaviour { return Host.FindScript<T>(); }
