@@ -16,16 +16,23 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected readonly Player player;
-    protected readonly StandinServer server = new StandinServer();
+    protected StandinServer server;
     protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("STANDIN_DATA", dataDir);
         Environment.SetEnvironmentVariable("STANDIN_OFFLINE", null);
-        Environment.SetEnvironmentVariable("STANDIN_SERVER", server.BaseUrl);
+        StartServer();
         Restart();
         player = new Player();
+    }
+
+    /// <summary>Starts the server stand-in on this test's data; it keeps its users there.</summary>
+    protected void StartServer()
+    {
+        server = new StandinServer();
+        Environment.SetEnvironmentVariable("STANDIN_SERVER", server.BaseUrl);
     }
 
     /// <summary>The game's static fields as a new process has them, taken before any test runs.</summary>

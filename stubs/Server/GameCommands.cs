@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the game commands that RalvaliaGateway sends (PostDataJSON bodies, ReplyJSON
-// answers), with the users kept in memory.
+// answers), with the users kept in a file in STANDIN_DATA.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -67,8 +67,10 @@ public sealed partial class StandinServer
                 user["answers"][(string)request["question_id"]] = (string)request["answer"];
                 return Status("ok", (string)request["question_id"]);
             case "set_max_hp":
+                // A larger max HP is bought with diamonds, as the game's HPManager prices it.
+                if (!Pay(user, (int)catalogue["max_hp_price"])) return Status("error", "ダイアモンドが足りません。");
                 user["max_hp"] = int.Parse((string)request["max_hp"]);
-                return Status("ok", (string)request["max_hp"]);
+                return Coins(user);
             case "change_state":
                 user["state"] = (string)request["state"];
                 return Status("ok", (string)request["state"]);
@@ -96,11 +98,7 @@ public sealed partial class StandinServer
                 foreach (var row in talk["personality"].AsArray()) rows.Add(row.DeepClone());
                 return rows;
             case "add_skill":
-                int have = (int)user["coin"] + (int)user["free_coin"];
-                if (have < 5) return Status("error", "ダイアモンドが足りません。");
-                int paidPart = Math.Min((int)user["coin"], 5);
-                user["coin"] = (int)user["coin"] - paidPart;
-                user["free_coin"] = (int)user["free_coin"] - (5 - paidPart);
+                if (!Pay(user, (int)catalogue["skill_price"])) return Status("error", "ダイアモンドが足りません。");
                 user["skills"].AsArray().Add((string)request["skill_name"]);
                 var added = Coins(user);
                 added["skill_name"] = (string)request["skill_name"];
@@ -143,7 +141,7 @@ public sealed partial class StandinServer
         var user = new JsonObject
         {
             ["user_id"] = id, ["name"] = "名無し", ["token"] = token ?? "token-" + Guid.NewGuid().ToString("N"),
-            ["level"] = 1, ["max_hp"] = 100, ["coin"] = 0, ["free_coin"] = 0, ["items"] = new JsonObject(), ["skills"] = new JsonArray(),
+            ["level"] = 5, ["max_hp"] = 100, ["coin"] = 0, ["free_coin"] = 0, ["items"] = new JsonObject(), ["skills"] = new JsonArray(),
         };
         users.Add(user);
         return new JsonObject { ["status"] = "ok", ["result"] = id, ["token"] = (string)user["token"] };
@@ -164,11 +162,11 @@ public sealed partial class StandinServer
         return text.Replace("{input}", input).Replace("{name}", (string)user["name"]);
     }
 
-    /// <summary>The notices of that list newer than last_id.</summary>
+    /// <summary>The notices of that list newer than last_id, newest first (the game takes the last of the list first).</summary>
     JsonNode Notices(JsonObject user, string list, string lastId)
     {
         int last = int.TryParse(lastId, out var n) ? n : 0;
-        var newer = notices[list].AsArray().Where(i => int.Parse((string)i["id"]) > last).Select(i =>
+        var newer = notices[list].AsArray().Where(i => int.Parse((string)i["id"]) > last).OrderByDescending(i => int.Parse((string)i["id"])).Select(i =>
         {
             var notice = i.DeepClone().AsObject();
             notice["content"] = Fill((string)notice["content"], user, string.Empty);
@@ -180,17 +178,13 @@ public sealed partial class StandinServer
     readonly Random random = new Random();
 
     /// <summary>
-    /// A draw of that type: its price is taken (paid coins first), and an item of one of its ranks, picked at random
-    /// from the catalogue, is the user's.
+    /// A draw of that type: its price is taken, and an item of one of its ranks, picked at random from the catalogue,
+    /// is the user's.
     /// </summary>
     JsonNode Draw(JsonObject user, string drawType)
     {
         var draw = catalogue["draws"][drawType] ?? throw new InvalidOperationException("unknown draw type " + drawType);
-        int price = (int)draw["price"], paid = (int)user["coin"], free = (int)user["free_coin"];
-        if (paid + free < price) return Status("error", "ダイアモンドが足りません。");
-        int fromPaid = Math.Min(paid, price);
-        user["coin"] = paid - fromPaid;
-        user["free_coin"] = free - (price - fromPaid);
+        if (!Pay(user, (int)draw["price"])) return Status("error", "ダイアモンドが足りません。");
         var ranks = draw["ranks"].AsArray().Select(r => (string)r).ToList();
         var pool = Items().Where(i => ranks.Contains((string)i["rank"])).ToList();
         var item = pool[random.Next(pool.Count)];
@@ -202,9 +196,17 @@ public sealed partial class StandinServer
         return reply;
     }
 
+    /// <summary>
+    /// Set only by a test's own call: the next receipt passes the store's verification. The store is not here, so
+    /// every other receipt is refused.
+    /// </summary>
+    internal bool ApproveNextReceipt;
+
     /// <summary>A store receipt: its transaction is taken once, and the pack's paid and free coins are the user's.</summary>
     JsonNode Verify(JsonObject user, string receipt)
     {
+        if (!ApproveNextReceipt) return Status("error", "レシートを確認できませんでした。");
+        ApproveNextReceipt = false;
         var data = JsonNode.Parse(receipt).AsObject();
         string transaction = (string)data["TransactionID"], product = (string)data["ProductID"];
         if (user["transactions"] is null) user["transactions"] = new JsonArray();
@@ -218,6 +220,17 @@ public sealed partial class StandinServer
         var reply = Coins(user);
         reply["transaction_id"] = transaction;
         return reply;
+    }
+
+    /// <summary>Takes the price from the user's coins, paid coins first; false, and nothing taken, if they are fewer.</summary>
+    static bool Pay(JsonObject user, int price)
+    {
+        int paid = (int)user["coin"], free = (int)user["free_coin"];
+        if (paid + free < price) return false;
+        int fromPaid = Math.Min(paid, price);
+        user["coin"] = paid - fromPaid;
+        user["free_coin"] = free - (price - fromPaid);
+        return true;
     }
 
     /// <summary>The user's paid and free coins after a change.</summary>

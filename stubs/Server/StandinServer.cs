@@ -20,6 +20,8 @@ public sealed partial class StandinServer : IDisposable
     readonly HttpListener listener = new HttpListener();
     readonly JsonObject catalogue, talk, notices, skills;
     readonly List<JsonObject> users;
+    /// <summary>Where the users are kept: a file in STANDIN_DATA (the player's default folder without it).</summary>
+    readonly string usersFile;
     readonly object gate = new object();
 
     /// <summary>http://127.0.0.1:PORT</summary>
@@ -44,7 +46,12 @@ public sealed partial class StandinServer : IDisposable
         talk = Data("talk.json");
         notices = Data("notifications.json");
         skills = Data("skills.json");
-        users = Data("users.json")["users"].AsArray().Select(u => u.AsObject()).ToList();
+        string folder = Environment.GetEnvironmentVariable("STANDIN_DATA");
+        if (string.IsNullOrEmpty(folder)) folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-standin");
+        Directory.CreateDirectory(folder);
+        usersFile = Path.Combine(folder, "server-users.json");
+        var kept = File.Exists(usersFile) ? JsonNode.Parse(File.ReadAllText(usersFile)).AsObject() : Data("users.json");
+        users = kept["users"].AsArray().Select(u => u.DeepClone().AsObject()).ToList();
         if (port == 0)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -117,7 +124,12 @@ public sealed partial class StandinServer : IDisposable
         if (path.EndsWith("/state/index.php")) return Json(new JsonObject { ["state"] = Maintenance ? "Maintenance" : "Available" });
         if (end == "game_data.php") return Json(GameData(request));
         if (end == "old_app.php") return Json(UserData(users.FirstOrDefault(u => (string)u["old_app_token"] == (string)request["tmp_token"])));
-        if (end == "game.php") return Json(Game(request));
+        if (end == "game.php")
+        {
+            var reply = Json(Game(request));
+            File.WriteAllBytes(usersFile, Json(new JsonObject { ["users"] = new JsonArray(users.Select(u => (JsonNode)u.DeepClone()).ToArray()) }));
+            return reply;
+        }
         if (path.Contains("/equipment/")) return ItemBundle(end);
         if (path.EndsWith("/ui/gachaimage")) return Bundle(catalogue["gacha_images"].AsArray().ToDictionary(n => (string)n, n => BlankPng));
         if (path.EndsWith("/Android/Android")) return Bundle(new Dictionary<string, byte[]> { ["AssetBundleManifest"] = new byte[0] });

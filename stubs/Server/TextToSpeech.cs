@@ -23,10 +23,11 @@ public sealed partial class StandinServer
         string text = prosody.Groups[5].Value;
         Spoken.Add(string.Format(CultureInfo.InvariantCulture, "pitch={0:F1} range={1:F1} rate={2:F1} volume={3:F1} {4}", pitch, Value(2), rate, volume, text));
         var start = new ProcessStartInfo("espeak-ng") { RedirectStandardOutput = true, RedirectStandardError = true };
+        // "--" ends the options: a text that starts with '-' is still read as text.
         foreach (var arg in new[] { "-v", "ja", "--stdout",
             "-p", ((int)Math.Clamp(50 * pitch, 0, 99)).ToString(),
             "-s", ((int)Math.Clamp(175 * rate, 80, 450)).ToString(),
-            "-a", ((int)Math.Clamp(100 * volume, 0, 200)).ToString(), text })
+            "-a", ((int)Math.Clamp(100 * volume, 0, 200)).ToString(), "--", text })
             start.ArgumentList.Add(arg);
         using var process = Process.Start(start);
         var wav = new MemoryStream();
