@@ -44,9 +44,12 @@ public class KeywordSetting : MonoBehaviour {
 
 	/// <summary>
 	/// Saves the current word with the meaning the player said; at the limit the player is asked
-	/// to extend it instead.
+	/// to extend it instead. An empty word is not saved, and a word already taught stays as it is.
 	/// </summary>
 	public void Teach (string meaning) {
+		if (CurrentKeyword.Length == 0 || UserKeywordList.GetKeywordSet ().ContainsKey (CurrentKeyword)) {
+			return;
+		}
 		if (UserKeywordList.GetKeywordCount () >= UserKeywordList.GetKeywordLimit ()) {
 			ManagerList.PopupManager.Popup (AlertTextList.ExtendKeyword);
 			return;
@@ -57,6 +60,8 @@ public class KeywordSetting : MonoBehaviour {
 
 	public void onBackButtonClicked () {
 		ManagerList.UIManager.ShowMainMenus (true);
+		// She slid aside when the scene opened; she slides back.
+		ManagerList.AnimationManager.InitializeAxesAnimation ();
 		SceneManager.UnloadSceneAsync ("Keyword");
 	}
 }

@@ -46,6 +46,13 @@ public class LoadAccountManager : MonoBehaviour {
 		
 	}
 
+	/// <summary>
+	/// The settings belong to the Menu scene: they close when it is left.
+	/// </summary>
+	void OnDestroy () {
+		ManagerList.PopupManager.CloseSetting ();
+	}
+
 	public void onGetTokenButtonClicked()
 	{
 		ManagerList.PopupManager.PopupDisablePanel();

@@ -271,7 +271,10 @@ public class RalvaliaGateway : MonoBehaviour {
 			setQuestions (reply);
 			break;
 		case CommandTypeList.SetMaxHp:
-			ManagerList.HPManager.AddHP ();
+			if (isOk (reply)) {
+				ManagerList.HPManager.AddHP ();
+				commitCoins (JsonUtility.FromJson<JsonStructList.ReplyJSON> (text));
+			}
 			break;
 		case CommandTypeList.GetNote:
 			ManagerList.NoteManager.SaveNote (text);
@@ -281,18 +284,19 @@ public class RalvaliaGateway : MonoBehaviour {
 			ManagerList.PopupManager.PopupSetting (text);
 			break;
 		case CommandTypeList.Gacha:
-			var item = JsonUtility.FromJson<JsonStructList.GachaItemJSON> (text);
-			if (item.status != "ok") {
-				ManagerList.PopupManager.PopupError (reply ["message"] as string);
+			if (!isOk (reply)) {
 				break;
 			}
+			var item = JsonUtility.FromJson<JsonStructList.GachaItemJSON> (text);
 			UserItemList.AddUserItem (item.item_id);
 			DiamondManager.Instance.SetAllNum (int.Parse (item.coin), int.Parse (item.free_coin));
 			ManagerList.GatyaManager.SetNewItemInformation (item.item_id);
 			break;
 		case CommandTypeList.AddSkill:
-			UserSkillList.AddSkill (reply ["skill_name"].ToString ());
-			commitCoins (JsonUtility.FromJson<JsonStructList.ReplyJSON> (text));
+			if (isOk (reply)) {
+				UserSkillList.AddSkill (reply ["skill_name"].ToString ());
+				commitCoins (JsonUtility.FromJson<JsonStructList.ReplyJSON> (text));
+			}
 			break;
 		case CommandTypeList.IncreaseCoin:
 		case CommandTypeList.DecreaseCoin:
@@ -306,10 +310,14 @@ public class RalvaliaGateway : MonoBehaviour {
 			}
 			break;
 		case CommandTypeList.VerifyIAP:
-			ManagerList.IAPManager.ConfirmPendingPurchase (reply ["transaction_id"].ToString ());
+			if (isOk (reply)) {
+				ManagerList.IAPManager.ConfirmPendingPurchase (reply ["transaction_id"].ToString ());
+				commitCoins (JsonUtility.FromJson<JsonStructList.ReplyJSON> (text));
+			}
 			break;
 		case CommandTypeList.GetToken:
 			ManagerList.LoadAccountManager.DisplayTemporaryToken (reply ["tmp_token"].ToString ());
+			ManagerList.PopupManager.CloseDisablePanel ();
 			break;
 		case CommandTypeList.LoadUserData:
 		case CommandTypeList.LoadUserDataFromOldAppToken:
@@ -362,6 +370,17 @@ public class RalvaliaGateway : MonoBehaviour {
 			}
 		}
 		return list;
+	}
+
+	/// <summary>
+	/// True for a reply whose status is ok; any other shows the server's message on the error popup.
+	/// </summary>
+	private bool isOk (IDictionary reply) {
+		if (reply ["status"] as string == "ok") {
+			return true;
+		}
+		ManagerList.PopupManager.PopupError (reply ["message"] as string);
+		return false;
 	}
 
 	/// <summary>
