@@ -28,6 +28,7 @@ public class BaseMapScenarioFromServer: BaseMapScenario, IAPIDataProcessor
             if (model == null)
             {
                 Debug.LogWarning("Failed to parse MapScenario");
+                base.Cancel();
                 return;
             }
 

@@ -37,10 +37,17 @@ public class FallingSkillManager : MonoBehaviour {
 		generateSkillBall (-1);
 	}
 	
+	private float drawTime = 0f;
+
 	// Update is called once per frame
 	void Update ()
 	{
-	
+		// A random draw once a second of game time.
+		drawTime += Time.deltaTime;
+		if (drawTime >= 1f) {
+			drawTime -= 1f;
+			generateSkillBall ();
+		}
 	}
 
 	/// <summary>

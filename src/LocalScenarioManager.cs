@@ -121,9 +121,11 @@ public class LocalScenarioManager : MonoBehaviour, IAPIDataProcessor {
 	public void Execute (string name, bool setNext = false, bool force = false) {
 		if (running != null) {
 			if (force) {
-				ILocalScenario cancelled = running;
-				running = null;
-				cancelled.Cancel ();
+				// The old skill ends fully: its choices close, and its end clears the text receivers.
+				SkillChoicesManager.Instance.Cancel ();
+				if (running != null) {
+					running.Cancel ();
+				}
 			} else {
 				if (setNext) {
 					nextName = name;

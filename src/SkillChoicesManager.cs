@@ -51,6 +51,7 @@ public class SkillChoicesManager : MonoBehaviour, ITextInputReceiver {
 		if (index < 0) {
 			return;
 		}
+		ManagerList.PopupManager.CloseChoicePanel ();
 		ISkillChoicesReceiver chosen = close ();
 		chosen.Choosed (this, index);
 	}
