@@ -67,6 +67,19 @@ public class Player
     {
         line = line.Trim();
         if (line.Length == 0 || line.StartsWith("#")) return string.Empty;
+        string output;
+        // A mistyped argument is told, as an unknown command is, and the game goes on.
+        try { output = Command(line); }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException || e is InvalidCastException)
+        {
+            output = "cannot read the command: " + line + " (" + e.Message + ")";
+        }
+        if (output.Length > 0) Console.WriteLine(output.TrimEnd());
+        return output;
+    }
+
+    string Command(string line)
+    {
         var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         string rest = parts.Length > 1 ? parts[1] : string.Empty;
         string output;
@@ -83,6 +96,7 @@ public class Player
             case "touch": output = Touch(rest); break;
             case "drag":
                 var d = rest.Split(' ').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                if (d.Length != 2) throw new FormatException("drag takes two numbers");
                 touchSteps.Enqueue(() => UnityEngine.Input.mousePosition = new Vector3(UnityEngine.Input.mousePosition.x + d[0], UnityEngine.Input.mousePosition.y + d[1], 0f));
                 return string.Empty;
             case "release": touchSteps.Enqueue(Release); return string.Empty;
@@ -93,7 +107,6 @@ public class Player
             case "click": output = Click(rest); break;
             default: output = parts[0].Contains('.') ? Invoke(parts[0], rest) : "unknown command: " + line; break;
         }
-        if (output.Length > 0) Console.WriteLine(output.TrimEnd());
         return output;
     }
 
@@ -186,7 +199,8 @@ public class Player
         }
         catch (System.Reflection.TargetInvocationException e)
         {
-            return "Exception: " + e.InnerException;
+            // Logged where the engine logs a script's exceptions, so a test sees it too.
+            Host.LogException(e.InnerException);
         }
         return string.Empty;
     }
