@@ -47,6 +47,9 @@ public class EconomyTests : GameTest
     [Fact]
     public void TheDiamondShopAnswersUnpaidUnlessTheTestApprovesThenTheServerVerifiesAndThePackIsAdded()
     {
+        // Taro's 5 free diamonds are on the server, not yet on this device.
+        PlayerPrefs.SetString("user_id", "1001");
+        PlayerPrefs.SetString("user_token", "token-1001");
         EnterMain();
         Run("UIManager.onDiamondMeterClicked");
         Assert.Equal(8, Shown("_itemListContent").transform.Cast<Transform>().Count());
@@ -58,12 +61,21 @@ public class EconomyTests : GameTest
         Assert.Equal(0, DiamondManager.Instance.GetNum());
 
         Store.ApproveNextPurchase = true;
+        server.ApproveNextReceipt = true;
         Run("click 6個");
-        Assert.True(player.RunUntil(() => DiamondManager.Instance.GetNum() == 6, 3f));
+        Assert.True(player.RunUntil(() => DiamondManager.Instance.GetNum() == 11, 3f));
         Assert.Contains("game.php verify_iap", server.Requests);
         Assert.Single(Store.Confirmed);
-        Assert.Equal(new[] { 4, 2 }, new[] { PlayerPrefs.GetInt("diamond", 0), PlayerPrefs.GetInt("free_diamond", 0) });
+        Assert.Equal(new[] { 4, 7 }, new[] { PlayerPrefs.GetInt("diamond", 0), PlayerPrefs.GetInt("free_diamond", 0) });
         Assert.Contains("ダイヤモンドを6個", TextOf("PopupText"));
+        Assert.True(player.RunUntil(() => Shown("DisablePanel") is null, 1f));
+
+        // A receipt that the store's verification does not pass is refused with the server's message.
+        Store.ApproveNextPurchase = true;
+        Run("PopupManager.PanelOKButtonClicked", "UIManager.onDiamondMeterClicked", "click 6個");
+        Assert.True(player.RunUntil(() => TextOf("PopupText") == "レシートを確認できませんでした。", 3f));
+        Assert.Equal(11, DiamondManager.Instance.GetNum());
+        Assert.Single(Store.Confirmed);
     }
 
     [Fact]
@@ -82,7 +94,9 @@ public class EconomyTests : GameTest
         PrefsUtility.SaveList("current_item", new System.Collections.Generic.List<string> { "hitomi.items.mimi_cat" });
         EnterAsTaro();
         Assert.NotNull(Shown("hitomi.items.mimi_cat"));
-        Run("PopupManager.PopupHitomisPanel");
+        Run("UIManager.onClothButtonClicked");
+        Assert.True(player.RunUntil(() => ShopItemManager.IsActive, 3f));
+        Run("ShopItemManager.OnBookButtonClicked");
         Assert.Equal("1/4", TextOf("indexText"));
         Run("HitomisListManager.SetItems");
         Assert.Equal("1/5", TextOf("indexText"));

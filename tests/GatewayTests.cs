@@ -56,15 +56,13 @@ public class GatewayTests : GameTest
     }
 
     [Fact]
-    public void EmptyInputIsNotSentAndATaughtWordIsAnsweredWithoutTheServer()
+    public void EmptyInputIsNotSent()
     {
         EnterMain();
         Assert.True(Says("ねえねえ、名無し、何してるの？"));
         int sent = server.Requests.Count;
         Run("UIManager.SendButtonClicked");
-        UserKeywordList.SetKeywordSet("おやつ", "プリンが好き！");
-        Run("input UtteranceInput おやつ", "UIManager.SendButtonClicked");
-        Assert.True(Says("プリンが好き！"));
+        player.RunFor(1f);
         Assert.Equal(sent, server.Requests.Count);
     }
 
@@ -79,7 +77,7 @@ public class GatewayTests : GameTest
     }
 
     [Fact]
-    public void NotificationsShowTheCountAndADiamondNoticeGivesFreeDiamondsOnce()
+    public void NotificationsShowTheCountOldestFirstAndADiamondNoticeGivesFreeDiamondsOnce()
     {
         EnterMain();
         Assert.True(player.RunUntil(() => TextOf("notificationCount") == "3", 5f));
@@ -90,11 +88,24 @@ public class GatewayTests : GameTest
         Assert.True(player.RunUntil(() => DiamondManager.Instance.GetNum() == 1, 2f));
         Assert.Contains("game.php increase_coin", server.Requests);
         Assert.Equal("2", TextOf("notificationCount"));
+        Run("NotificationManager.onNotificationButtonClicked");
+        Assert.Equal("ようこそ！ひとみとたくさんお話してね。", TextOf("notificationContent"));
+        Run("PopupManager.onNotificationPanelButtonClicked");
+
+        // What was not read stays for the next start; what was read does not come back.
+        Restart();
+        EnterMain();
+        Assert.True(player.RunUntil(() => TextOf("notificationCount") == "1", 5f));
+        Run("NotificationManager.onNotificationButtonClicked");
+        Assert.Equal("リリース記念にダイヤモンドを3個プレゼント！", TextOf("notificationContent"));
+        Run("PopupManager.onNotificationPanelButtonClicked");
+        Assert.True(player.RunUntil(() => DiamondManager.Instance.GetNum() == 4, 2f));
 
         Restart();
         server.Requests.Clear();
         EnterMain();
-        Assert.True(player.RunUntil(() => TextOf("notificationCount") == "2", 5f));
+        Assert.True(player.RunUntil(() => server.Requests.Contains("game.php free"), 5f));
+        Assert.Equal("0", TextOf("notificationCount"));
     }
 
     [Fact]

@@ -94,18 +94,19 @@ public class MainTests : GameTest
     public void TheHpMeterExtendsMaxHpForDiamondsOrRecoversWithARewardedAd()
     {
         PlayerPrefs.SetInt("hp", 50);
-        EnterMain();
-        Run("UIManager.onHpMeterClicked", "PopupManager.PanelYesButtonClicked");
-        Assert.Equal(AlertTextList.PopupText[AlertTextList.BuyDiamond], TextOf("alertText"));
-        Run("PopupManager.CloseDiamondConfirm");
-
-        DiamondManager.Instance.SetAllNum(0, 5);
+        EnterAsTaro();
         Run("UIManager.onHpMeterClicked", "PopupManager.PanelYesButtonClicked");
         Assert.Equal(AlertTextList.PopupText[AlertTextList.AddHp], TextOf("alertText"));
         Run("PopupManager.onDiamondConfirmYesButtonClicked");
         Assert.True(player.RunUntil(() => ManagerList.HPManager.GetMaxHp() == 110, 3f));
         Assert.Equal(110, ManagerList.HPManager.HP);
-        Assert.Contains("game.php set_max_hp", server.Requests);
+        // The server takes the price and answers its counts; the input is free again.
+        Assert.True(player.RunUntil(() => DiamondManager.Instance.GetNum() == 2 && !ManagerList.PopupManager.IsDisplayed, 2f));
+        Assert.Equal(2, PlayerPrefs.GetInt("free_diamond", 0));
+
+        Run("UIManager.onHpMeterClicked", "PopupManager.PanelYesButtonClicked");
+        Assert.Equal(AlertTextList.PopupText[AlertTextList.BuyDiamond], TextOf("alertText"));
+        Run("PopupManager.CloseDiamondConfirm");
 
         ManagerList.HPManager.HP = 40;
         Run("UIManager.onHpMeterClicked", "PopupManager.PanelCenterButtonClicked");
@@ -113,6 +114,12 @@ public class MainTests : GameTest
         Run("PopupManager.PanelYesButtonClicked");
         Assert.Equal(55, ManagerList.HPManager.HP);
         Assert.True(player.RunUntil(() => TextOf("PopupText")?.StartsWith("動画を鑑賞しました！") == true, 3f));
+
+        // The device shows more diamonds than the server holds: the server refuses with its message.
+        DiamondManager.Instance.SetAllNum(0, 5);
+        Run("PopupManager.PanelOKButtonClicked", "UIManager.onHpMeterClicked", "PopupManager.PanelYesButtonClicked", "PopupManager.onDiamondConfirmYesButtonClicked");
+        Assert.True(player.RunUntil(() => TextOf("PopupText") == "ダイアモンドが足りません。", 3f));
+        Assert.Equal(110, ManagerList.HPManager.GetMaxHp());
     }
 
     [Fact]
@@ -144,6 +151,8 @@ public class MainTests : GameTest
         PlayerPrefs.SetFloat("level", 9.97f);
         EnterMain();
         Assert.True(Says(FreeTalk));
+        // No random ball falls while the balls are counted.
+        ManagerList.FallingSkillManager.enabled = false;
         int balls = SkillBallScript.BallCount;
         Run("input UtteranceInput こんにちは", "UIManager.SendButtonClicked");
         Assert.Equal(9.99f, PlayerPrefs.GetFloat("level", 0f), 3);
@@ -192,7 +201,7 @@ public class MainTests : GameTest
     public void SharingWritesAScreenshotAndHandsItToTheShareSheet()
     {
         EnterMain();
-        Run("PopupManager.Popup 15");
+        Run("UIManager.onShareButtonClicked");
         Assert.Equal(AlertTextList.PopupText[AlertTextList.TakePicture], TextOf("PopupText"));
         Run("PopupManager.PanelYesButtonClicked");
         Assert.True(player.RunUntil(() => SocialConnector.SocialConnector.LastImagePath is not null, 3f));

@@ -24,10 +24,13 @@ public class PanelsTests : GameTest
         Assert.Equal("Menu", Host.ActiveScene);
         Assert.Contains("SettingText \"性格 : おっとり\"", Host.Screen());
         Assert.Equal(" 名無し", ManagerList.UserManager.UserName);
-        Run("click 性格 : おっとり");
+        Run("click 名前 : 名無し");
         Assert.True(player.RunUntil(() => Host.ActiveScene == "Main", 3f));
-        Assert.True(Says("わたし、のんびりしてるってよく言われるの。", 20f));
+        Assert.True(Says("名無しって呼んでるけど、いいよね？", 20f));
         Assert.Contains("game.php run_scenario", server.Requests);
+        // The settings stayed with the Menu: touching her works again.
+        Assert.Null(Shown("SettingPanel"));
+        Assert.False(ManagerList.PopupManager.IsDisplayed);
     }
 
     [Fact]
@@ -41,8 +44,15 @@ public class PanelsTests : GameTest
         Assert.True(Says("へー、おやつってプリンが好き！なんだね！"));
         Assert.True(Says("教えてくれてありがとう"));
         Assert.Equal("1/5", TextOf("keywordCount"));
+        // She slid aside (the slide goes step by step, nearly all the way).
+        Assert.Equal(-1f, AxisMap.GetBodyPart(AxisMap.Body).transform.localPosition.x, 1);
+        // A word already taught stays as it is; an empty word is not saved.
+        Run("input keywordInput おやつ", "input UtteranceInput ケーキ", "UIManager.SendButtonClicked", "input keywordInput ", "input UtteranceInput なにもない", "UIManager.SendButtonClicked");
+        Assert.True(Says("教えてくれてありがとう"));
+        Assert.Equal("1/5", TextOf("keywordCount"));
         Run("KeywordSetting.onBackButtonClicked");
         Assert.False(KeywordSetting.IsActive);
+        Assert.True(player.RunUntil(() => System.Math.Abs(AxisMap.GetBodyPart(AxisMap.Body).transform.localPosition.x) < 0.05f, 2f));
 
         int sent = server.Requests.Count;
         Run("input UtteranceInput おやつ", "UIManager.SendButtonClicked");
@@ -103,18 +113,22 @@ public class PanelsTests : GameTest
     [Fact]
     public void AnAccountMovesToThisDeviceWithItsTemporaryToken()
     {
-        PlayerPrefs.SetString("user_id", "1001");
-        PlayerPrefs.SetString("user_token", "token-1001");
         EnterMain();
+        Assert.True(player.RunUntil(() => PlayerPrefs.GetString("user_id", "-1") == "1002", 5f));
+        string userToken = PlayerPrefs.GetString("user_token");
         OpenMenu();
         Run("LoadAccountManager.onGetTokenButtonClicked");
         Assert.True(player.RunUntil(() => TextOf("PopupText")?.Contains("有効期限") == true, 3f));
         string token = TextOf("PopupText").Split('\n').Last();
+        Assert.True(player.RunUntil(() => Shown("DisablePanel") is null, 1f));
 
+        // The other device plays Taro, who has an item.
         Restart();
         Environment("STANDIN_DATA", dataDir + "-other");
+        PlayerPrefs.SetString("user_id", "1001");
+        PlayerPrefs.SetString("user_token", "token-1001");
         EnterMain();
-        Assert.True(player.RunUntil(() => PlayerPrefs.GetString("user_id", "-1") == "1002", 5f));
+        Assert.True(player.RunUntil(() => UserItemList.Contains("hitomi.items.mimi_cat"), 5f));
         OpenMenu();
         Run("LoadAccountManager.onInputTokenButtonClicked", "input tokenField " + PlayerPrefs.GetString("user_token"), "PopupManager.onTokenConfirmButtonClicked");
         Assert.Equal("不正なトークンです", TextOf("PopupText"));
@@ -124,14 +138,15 @@ public class PanelsTests : GameTest
         Assert.True(player.RunUntil(() => TextOf("accountInfo")?.Contains("たろう") == true, 3f));
         Assert.Contains("game.php load_user_data_from_old_app_token", server.Requests);
         Run("PopupManager.CloseAccountInfoPanel", "LoadAccountManager.onInputTokenButtonClicked", "input tokenField " + token, "PopupManager.onTokenConfirmButtonClicked");
-        Assert.True(player.RunUntil(() => Shown("AccountInfoPanel") is not null, 3f));
+        Assert.True(player.RunUntil(() => TextOf("accountInfo")?.Contains("レベル：5") == true, 3f));
         Run("PopupManager.onSwitchAccountButtonClickd");
         Assert.True(player.RunUntil(() => Host.ActiveScene == "Main" && server.Requests.Contains("game.php set_new_user_token"), 3f));
-        Assert.Equal("1001", PlayerPrefs.GetString("user_id"));
-        Assert.Equal("たろう", PlayerPrefs.GetString("user_name"));
-        Assert.Equal(5, DiamondManager.Instance.GetNum());
-        Assert.True(UserItemList.Contains("hitomi.items.mimi_cat"));
-        Assert.True(player.RunUntil(() => PlayerPrefs.GetString("user_token") != "token-1001", 3f));
+        Assert.Equal("1002", PlayerPrefs.GetString("user_id"));
+        Assert.Equal("名無し", PlayerPrefs.GetString("user_name"));
+        Assert.Equal(5f, PlayerPrefs.GetFloat("level", 0f));
+        Assert.Equal(0, DiamondManager.Instance.GetNum());
+        Assert.False(UserItemList.Contains("hitomi.items.mimi_cat"));
+        Assert.True(player.RunUntil(() => PlayerPrefs.GetString("user_token") != userToken, 3f));
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -108,7 +107,7 @@ public class ScenarioTests : GameTest
     }
 
     [Fact]
-    public void TheTwentyOneGameOffersContinuationsAndWhoeverSaysTwentyOneLoses()
+    public void TheTwentyOneGameTakesAClickedOrTypedContinuationAndWhoeverSaysTwentyOneLoses()
     {
         EnterQuietMain();
         Run("LocalScenarioManager.Execute 21ゲーム");
@@ -120,7 +119,9 @@ public class ScenarioTests : GameTest
             var choices = ShownChoices();
             Assert.InRange(choices.Length, 1, 3);
             Assert.All(choices, c => Assert.StartsWith(choices[0].Split(',')[0], c));
-            Run("PopupManager.onChoice1Clicked");
+            // Every other turn the choice is typed instead of clicked.
+            if (turn % 2 == 0) Run("PopupManager.onChoice1Clicked");
+            else Run("input UtteranceInput " + choices[0], "UIManager.SendButtonClicked");
         }
         Assert.False(Scenarios.IsRunning());
         Assert.True(player.RunUntil(() => TextOf("HitomiUtterance") == "楽しかったね、また勝負しようね！", 20f));
@@ -145,20 +146,37 @@ public class ScenarioTests : GameTest
 
         Run("SkillListManager.onRareSkillClicked", "click なぞなぞ");
         Assert.True(Says("パンはパンでも食べられないパンは？"));
+
+        // The server keeps the skill and the spent diamonds when both are started again.
+        server.Dispose();
+        StartServer();
+        Restart();
+        EnterMain();
+        Assert.True(player.RunUntil(() => server.Requests.Contains("game.php free"), 5f));
+        Assert.DoesNotContain("game.php incorrect_skill", server.Requests);
+        Assert.True(UserSkillList.HasSkill("なぞなぞ"));
+
+        // The device shows more diamonds than the server holds: the server refuses with its message.
+        DiamondManager.Instance.SetAllNum(0, 5);
+        Run("UIManager.onSkillButtonClicked", "SkillListManager.onRareSkillClicked", "click おはなし", "PopupManager.onDiamondConfirmYesButtonClicked");
+        Assert.True(player.RunUntil(() => TextOf("PopupText") == "ダイアモンドが足りません。", 3f));
+        Assert.False(UserSkillList.HasSkill("おはなし"));
     }
 
     [Fact]
-    public void AFallingScenarioBallRunsItsSkillAndTheOtherBallsGo()
+    public void RandomSkillBallsFallAndATapMakesHerDoTheirSkillTheScenarioBallClearingTheOthers()
     {
         EnterQuietMain();
-        int earlier = SkillBallScript.BallCount;
-        var drop = typeof(FallingSkillManager).GetMethod("generateSkillBall", BindingFlags.NonPublic | BindingFlags.Instance);
-        drop.Invoke(ManagerList.FallingSkillManager, new object[] { SkillList.SkillName.Length });
         ManagerList.FallingSkillManager.DropDiamond();
-        player.RunFor(0.5f);
-        Run("click SkillBall #" + (earlier + 1));
-        Assert.True(Scenarios.IsRunning());
-        Assert.True(player.RunUntil(() => TextOf("HitomiUtterance")?.StartsWith("交代に１個から3個まで") == true, 5f));
+        int earlier = SkillBallScript.BallCount;
+        // Balls fall at random, a draw a second: each is tapped as it falls, until one starts the 21 game.
+        while (!Scenarios.IsRunning())
+        {
+            Assert.True(player.RunUntil(() => SkillBallScript.BallCount > earlier, 2000f, 1f));
+            Run("click SkillBall #" + (earlier + 1));
+            Assert.True(Scenarios.IsRunning() || SkillBallScript.BallCount == earlier);
+        }
+        Assert.True(player.RunUntil(() => TextOf("HitomiUtterance")?.StartsWith("交代に１個から3個まで") == true, 20f));
         Assert.Null(Shown("SkillBall"));
     }
 
@@ -172,9 +190,31 @@ public class ScenarioTests : GameTest
         Run("PopupManager.onChoice1Clicked");
         Assert.True(player.RunUntil(() => !Scenarios.IsRunning(), 5f));
         Run("PopupManager.PopupSkillDebugPanel", "input skillInput ないスキル", "PopupManager.RunSkillDebugButtonClicked");
-        player.RunFor(2f);
-        // The server knows no such skill: nothing is said, and the manager stays busy until the room is left.
-        Assert.True(Scenarios.IsRunning());
+        // The server knows no such skill: it ends, and she answers the chat again.
+        Assert.True(player.RunUntil(() => !Scenarios.IsRunning(), 2f));
+        Run("input UtteranceInput こんにちは", "UIManager.SendButtonClicked");
+        Assert.True(Says("こんにちは、名無し！来てくれてうれしいな。"));
+    }
+
+    [Fact]
+    public void ForcingASkillEndsTheRunningOneWithItsChoicesAndItsWaitForText()
+    {
+        EnterQuietMain();
+        Run("LocalScenarioManager.Execute 山のクイズ");
+        Assert.True(player.RunUntil(() => ShownChoices().Length == 2, 5f));
+        Run("UIManager.onSkillButtonClicked", "click じゃんけん");
+        Assert.True(player.RunUntil(() => ShownChoices().SequenceEqual(new[] { "グー", "チョキ", "パー" }), 5f));
+        Run("PopupManager.onChoice1Clicked");
+        Assert.True(player.RunUntil(() => !Scenarios.IsRunning(), 5f));
+
+        Run("LocalScenarioManager.Execute あいことば");
+        SaysAndGoesOn("あいことばを言ってね。");
+        Run("LocalScenarioManager.Execute じゃんけん False True");
+        Assert.True(player.RunUntil(() => ShownChoices().Length == 3, 5f));
+        Run("input UtteranceInput パー", "UIManager.SendButtonClicked");
+        Assert.True(Says("わたしはチョキ！わたしの勝ち！"));
+        Assert.Null(Shown("ChoicePanel"));
+        Assert.True(player.RunUntil(() => !Scenarios.IsRunning(), 3f));
     }
 
     [Fact]

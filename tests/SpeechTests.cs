@@ -27,6 +27,12 @@ public class SpeechTests : GameTest
         Assert.True(Time.time - shown >= Speaker.Played[Speaker.Played.Count - 2].length - 0.5f);
         Assert.Contains(server.Spoken, s => s.StartsWith("pitch=2.0") && s.Contains("高い声"));
         Assert.Contains(server.Spoken, s => s.Contains("rate=4.0") && s.Contains("速い声"));
+
+        // A line that starts with "-" is spoken too, and the next follows it.
+        Run("input UtteranceInput -_-こんにちは", "UIManager.SendButtonClicked");
+        Assert.True(Says("-_-こんにちは、名無し！来てくれてうれしいな。"));
+        Run("input UtteranceInput 元気？", "UIManager.SendButtonClicked");
+        Assert.True(Says("わたしは元気だよ！名無しは元気？？"));
     }
 
     [Fact]

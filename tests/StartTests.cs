@@ -31,9 +31,10 @@ public class StartTests : GameTest
         Assert.Equal(ServiceInfoManager._termsOfService, view.Url);
         Assert.True(view.Visible);
 
-        view.LoadURL("https://www.products.example/products/next/");
+        // Back goes back in the page's history: the game's first page has none, and the web view stays.
         Run("WebViewManager.BackButtonClicked");
         Assert.Equal(ServiceInfoManager._termsOfService, view.Url);
+        Assert.Equal("WebView", Host.ActiveScene);
 
         Run("WebViewManager.CloseButtonClicked");
         Assert.Equal("FirstRun", Host.ActiveScene);
@@ -83,5 +84,16 @@ public class StartTests : GameTest
         Assert.DoesNotContain("InputText", Host.Screen());
         Run("OldAppTransferManager.onCancelButtnClicked");
         Assert.Equal("Title", Host.ActiveScene);
+    }
+
+    [Fact]
+    public void AMistypedCommandIsToldAndTheGameGoesOn()
+    {
+        Begin("Title");
+        foreach (var command in new[] { "key Space", "wait x", "drag 1", "IAPManager.ProcessPurchase" })
+            Assert.StartsWith("cannot read the command: " + command, player.Execute(command));
+        Assert.True(player.RunUntil(() => Shown("Start") is not null, 20f));
+        Run("Title.OnScreenClicked");
+        Assert.Equal("Main", Host.ActiveScene);
     }
 }
