@@ -112,11 +112,14 @@ public class ScenarioTests : GameTest
         EnterQuietMain();
         Run("LocalScenarioManager.Execute 21ゲーム");
         Assert.True(player.RunUntil(() => TextOf("HitomiUtterance")?.StartsWith("交代に１個から3個まで") == true, 5f));
+        var choices = new string[0];
         for (int turn = 0; turn < 12 && Scenarios.IsRunning(); turn++)
         {
-            Assert.True(player.RunUntil(() => ShownChoices().Length > 0 || !Scenarios.IsRunning(), 30f));
+            // The next turn's choices, not the last ones left standing.
+            var last = choices;
+            Assert.True(player.RunUntil(() => (ShownChoices().Length > 0 && !ShownChoices().SequenceEqual(last)) || !Scenarios.IsRunning(), 30f));
             if (!Scenarios.IsRunning()) break;
-            var choices = ShownChoices();
+            choices = ShownChoices();
             Assert.InRange(choices.Length, 1, 3);
             Assert.All(choices, c => Assert.StartsWith(choices[0].Split(',')[0], c));
             // Every other turn the choice is typed instead of clicked.
