@@ -176,7 +176,8 @@ public class ScenarioTests : GameTest
         while (!Scenarios.IsRunning())
         {
             Assert.True(player.RunUntil(() => SkillBallScript.BallCount > earlier, 2000f, 1f));
-            Run("click SkillBall #" + (earlier + 1));
+            // The tap alone, with no frame after it in which another ball could fall.
+            player.Execute("click SkillBall #" + (earlier + 1));
             Assert.True(Scenarios.IsRunning() || SkillBallScript.BallCount == earlier);
         }
         Assert.True(player.RunUntil(() => TextOf("HitomiUtterance")?.StartsWith("交代に１個から3個まで") == true, 20f));
