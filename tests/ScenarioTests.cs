@@ -180,8 +180,11 @@ public class ScenarioTests : GameTest
             player.Execute("click SkillBall #" + (earlier + 1));
             Assert.True(Scenarios.IsRunning() || SkillBallScript.BallCount == earlier);
         }
-        Assert.True(player.RunUntil(() => TextOf("HitomiUtterance")?.StartsWith("交代に１個から3個まで") == true, 20f));
+        // The scenario ball took every ball with it (and no more fall while this is checked).
+        ManagerList.FallingSkillManager.enabled = false;
+        player.RunFor(0.1f);
         Assert.Null(Shown("SkillBall"));
+        Assert.True(player.RunUntil(() => TextOf("HitomiUtterance")?.StartsWith("交代に１個から3個まで") == true, 20f));
     }
 
     [Fact]
