@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Sends one SSML request at a time to the text-to-speech service and passes the returned audio to
-/// the SoundManager; IsAsking stays true until a successful reply.
+/// the SoundManager; IsAsking stays true until the reply or its error.
 /// </summary>
 public class AITalkGateway : MonoBehaviour 
 {
@@ -204,13 +204,14 @@ public class AITalkGateway : MonoBehaviour
 		// check for errors
 		if (www.error == null)
 		{
-			// IsAsking is only cleared on success; after an error it stays true.
 			ManagerList.SoundManager.SetSpeechData(www.bytes);
 			IsAsking = false;
 		} 
 		else
 		{
+			// After an error the line is still waiting for its voice, and is asked for again.
 			Debug.Log("WWW Error: " + www.error);
+			IsAsking = false;
 		}
 	}
 }

@@ -3,6 +3,7 @@ using AssetBundles;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using System.Globalization;
 
 /// <summary>
 /// Persistent singleton that initialises AssetBundleManager and loads every item's "info" asset,
@@ -78,8 +79,8 @@ public class AssetBundleGateway : MonoBehaviour
     }
 
     /// <summary>
-    /// initFinished is only set when Initialize returns a request, so if it returns null,
-    /// loadItemsCoroutine keeps waiting.
+    /// initFinished is set once the manifest request is done, or at once when Initialize returns
+    /// no request, so loadItemsCoroutine goes on either way.
     /// </summary>
     protected IEnumerator Initialize()
     {
@@ -89,8 +90,8 @@ public class AssetBundleGateway : MonoBehaviour
         var request = AssetBundleManager.Initialize();
         if (request != null){
             yield return StartCoroutine(request);
-			initFinished = true;
         }
+		initFinished = true;
     }
 
     public void LoadItems ()
@@ -115,8 +116,8 @@ public class AssetBundleGateway : MonoBehaviour
 	{
 		++loadedCount;
 		ManagerList.PopupManager.SetProgressBar ((float)loadedCount/ (float)allItemCount);
-		// Completion is only marked when the count equals allItemCount exactly. Any item that
-		// stops early in loadItemInfo leaves the count short, so LoadCompleted never gets set.
+		// Completion is only marked when the count equals allItemCount exactly. An item that
+		// stops early in loadItemInfo is counted too.
 		if(loadedCount == allItemCount){
 			Equipment.LoadCompleted = true;
 			DataLoader.NewData = false;
@@ -134,9 +135,13 @@ public class AssetBundleGateway : MonoBehaviour
 		}
         List<string> itemList = DataLoader.Instance.GetItemIdList();
 		ManagerList.PopupManager.OpenProgressBar ();
-		// With an empty id list, nothing ever calls IncrementLoadedCount and the progress bar
-		// stays open.
 		allItemCount = itemList.Count;
+		// With an empty id list nothing would call IncrementLoadedCount, so loading completes here.
+		if (allItemCount == 0) {
+			ManagerList.PopupManager.CloseProgressBar ();
+			Equipment.LoadCompleted = true;
+			DataLoader.NewData = false;
+		}
 		foreach (string itemId in itemList) {
 			// loadFailed is cleared here so that the next LoadItems call starts again. Loads that
 			// are already running keep going after the break.
@@ -200,13 +205,15 @@ public class AssetBundleGateway : MonoBehaviour
     private IEnumerator loadItemInfo (string itemId, string assetBundleName, string assetName)
     {
         var request = AssetBundleManager.LoadAssetAsync(assetBundleName, assetName, typeof(TextAsset));
-        if (request == null)
+        if (request == null) {
+            IncrementLoadedCount ();
             yield break;
+        }
         yield return StartCoroutine(request);
 		TextAsset tasset = request.GetAsset<TextAsset>();
-		// A missing info asset stops this load without counting it, so the progress bar never
-		// reaches 1.
+		// A missing info asset stops this load, still counted so that the progress bar reaches 1.
 		if (tasset == null) {
+			IncrementLoadedCount ();
 			yield break;
 		}
 		string jsonData = tasset.text;
@@ -223,13 +230,12 @@ public class AssetBundleGateway : MonoBehaviour
         else {
 			string json = dic["positions"][0];
             var item = JsonUtility.FromJson<JsonStructList.ItemPositionDataJSON>(json);
-            // float.Parse uses the current culture, so in a culture that writes decimals as "1,5"
-            // a value like "1.5" fails or is misread.
-            Vector3 pos = new Vector3 (float.Parse (item.position_x), float.Parse (item.position_y), float.Parse (item.position_z)); 
-            Vector3 scl = new Vector3 (float.Parse (item.scale_x), float.Parse (item.scale_y), float.Parse (item.scale_z)); 
+            // The data writes decimals with a dot ("1.5") in every culture.
+            Vector3 pos = new Vector3 (float.Parse (item.position_x, CultureInfo.InvariantCulture), float.Parse (item.position_y, CultureInfo.InvariantCulture), float.Parse (item.position_z, CultureInfo.InvariantCulture)); 
+            Vector3 scl = new Vector3 (float.Parse (item.scale_x, CultureInfo.InvariantCulture), float.Parse (item.scale_y, CultureInfo.InvariantCulture), float.Parse (item.scale_z, CultureInfo.InvariantCulture)); 
             // Only rotation around the Z axis is stored. X and Y are always 0.
-            Quaternion rot = Quaternion.Euler (0, 0, float.Parse (item.rotation_z));
-            int order = int.Parse (item.order);
+            Quaternion rot = Quaternion.Euler (0, 0, float.Parse (item.rotation_z, CultureInfo.InvariantCulture));
+            int order = int.Parse (item.order, CultureInfo.InvariantCulture);
             new HitomiItem (itemId, type, name, rank, pos, rot, scl, AxisMap.GetBodyPartNum(item.parent), order);
         }
 		IncrementLoadedCount ();

@@ -57,11 +57,11 @@ public class BaseMapScenarioFromServer: BaseMapScenario, IAPIDataProcessor
 
     /// <summary>
     /// Before the data arrives, only the request is recorded and ProcessAPIData starts the run.
-    /// Once the flag is set, calls go straight to the base class.
+    /// Once the data has arrived, calls go straight to the base class.
     /// </summary>
     public override void Execute(bool isPausing)
     {
-        if (flagToExecute)
+        if (struc != null)
         {
             base.Execute(isPausing);
         }
@@ -70,6 +70,15 @@ public class BaseMapScenarioFromServer: BaseMapScenario, IAPIDataProcessor
             this.isPausing = isPausing;
             flagToExecute = true;
         }
+    }
+
+    /// <summary>
+    /// A resume before the data arrives clears the recorded pause, so the run starts unpaused.
+    /// </summary>
+    public override void Resume()
+    {
+        isPausing = false;
+        base.Resume();
     }
 
     /// <summary>

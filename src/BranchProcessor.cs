@@ -179,9 +179,14 @@ public class BranchProcessor : ISkillChoicesReceiver, IToWaitFor, ITextInputRece
 			}
 			break;
 		case ProcessType.RegisterChoices:
-			// No bounds check here; a choiceId at or past values.Count throws, and Finished is
-			// then skipped.
-			this.dcRegister[this.keyRegister] = this.values [choiceId];
+			// A choiceId past the values registers nothing, and the processor still finishes.
+			if(this.values.Count > choiceId)
+			{
+				this.dcRegister[this.keyRegister] = this.values [choiceId];
+			} else
+			{
+				Debug.LogWarning("Failed ... too many value(choiceId:)" + choiceId.ToString());
+			}
 			break;
 		case ProcessType.Nothing:
 			break;

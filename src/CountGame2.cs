@@ -58,12 +58,19 @@ public class CountGame2: BaseLocalScenario, ISkillChoicesReceiver
         Debug.LogWarning("Unimplemented");
     }
 
+    /// <summary>
+    /// Starts the game only when the pause came before its start; a later pause leaves the turn to
+    /// the user.
+    /// </summary>
     public override void Resume()
     {
         if (isPausing)
         {
             isPausing = false;
-            GoNext();
+            if (!isStarted)
+            {
+                GoNext();
+            }
         }
     }
 

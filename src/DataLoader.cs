@@ -202,6 +202,7 @@ public class DataLoader : MonoBehaviour
             break;
         case DataType.Note:
             filePath = Path.Combine(applicationPath, NoteDataDirName);
+            checkDirectoryPathExists(filePath);
             filePath = Path.Combine(filePath, fileName);
             break;
         }
@@ -239,10 +240,11 @@ public class DataLoader : MonoBehaviour
 			string filePath = generateFilePath(type, fileName);
 			Debug.Log (filePath);
         	// Only file-not-found and directory-not-found are caught here. Other IO errors
-        	// propagate to the caller.
-        	StreamWriter writer = new StreamWriter(filePath, append, System.Text.Encoding.UTF8);
-			writer.Write(content);
-			writer.Close ();
+        	// propagate to the caller, the file closed.
+        	using (StreamWriter writer = new StreamWriter(filePath, append, System.Text.Encoding.UTF8)) {
+				writer.Write(content);
+				writer.Close ();
+			}
 		} catch (FileNotFoundException e) {
 			handleException (e);
 		} catch (DirectoryNotFoundException e) {
@@ -280,7 +282,6 @@ public class DataLoader : MonoBehaviour
     {
         List<string> noteList = new List<string>();
 		string noteDataPath = generateFilePath (DataType.Note, string.Empty);
-		// This throws if the Notes folder does not exist, since nothing here creates it.
 		string[] filePath = Directory.GetFiles (noteDataPath, "*");
 		foreach (string path in filePath) {
 			noteList.Add (Path.GetFileName (path));

@@ -65,6 +65,7 @@ public class Equipment {
 	}
 
 	public static void LoadItems() {
+		allItemCount = DataLoader.Instance.GetItemIdList().Count;
 		AssetBundleGateway.Instance.LoadItems();
 	}
 
@@ -86,13 +87,14 @@ public class Equipment {
 
 	/// <summary>
 	/// All three maps are cleared together so the same IDs can be constructed again without a
-	/// duplicate-key exception.
+	/// duplicate-key exception, and the count starts again from zero.
 	/// </summary>
 	public static void UnloadItems() {
 		AllInstanceMap.Clear();
 		HitomiSkin.ClearInstanceMap();
 		HitomiItem.ClearInstanceMap();
 		LoadCompleted = false;
+		loadedCount = 0;
 	}
 }
 

@@ -59,6 +59,7 @@ public class FileDataManager : MonoBehaviour
 			break;
 		case DataType.Note:
 			filePath = Path.Combine (applicationPath, NoteDataDirName);
+			checkDirectoryPathExists (filePath);
 			filePath = Path.Combine (filePath, fileName);
 			break;
 		}
@@ -100,11 +101,12 @@ public class FileDataManager : MonoBehaviour
 		try {
 			string filePath = generateFilePath (type, fileName);
 			Debug.Log (filePath);
-			StreamWriter writer = new StreamWriter (filePath, append, Encoding.UTF8);
-			// WriteLine adds a line break after the content, whereas
-			// DataLoader.SaveTextInformation writes the content without one.
-			writer.WriteLine (content);
-			writer.Close ();
+			using (StreamWriter writer = new StreamWriter (filePath, append, Encoding.UTF8)) {
+				// WriteLine adds a line break after the content, whereas
+				// DataLoader.SaveTextInformation writes the content without one.
+				writer.WriteLine (content);
+				writer.Close ();
+			}
 		} catch (FileNotFoundException e) {
 			handleException (e);
 		} catch (DirectoryNotFoundException e) {
@@ -174,8 +176,8 @@ public class FileDataManager : MonoBehaviour
 	{
 		string logJson = LoadTextInformation (DataType.Item, ItemDataFileName);
 		// A missing file makes LoadTextInformation return null. Deserialize then gives null, and
-		// the foreach throws.
-		IList jsonList = (IList)MiniJSON.Json.Deserialize (logJson);
+		// the list is empty.
+		IList jsonList = (IList)MiniJSON.Json.Deserialize (logJson) ?? new List<object> ();
 		List<string> itemList = new List<string> ();
 		foreach (string item in jsonList) {
 			itemList.Add (item);

@@ -141,11 +141,12 @@ public class GeneralStateMachine : IToWaitFor {
 	/// </summary>
 	private void Transit(State nextState) {
 		
+		State latest = Now;
 		Now = nextState;
 		
 		foreach (GeneralStateListener listener in listeners) {
 			
-			listener.Notified(Now, nextState);
+			listener.Notified(latest, nextState);
 			
 		}
 		

@@ -125,10 +125,11 @@ public class HPManager : MonoBehaviour {
 	void OnApplicationPause(bool pauseStatus) {
 		// isRunning false stops the running-recovery coroutine from adding points while paused.
 		// The timestamp saved here is what setRecovery measures from.
+		// The timestamp is set before saveHpValue saves, as the app may be ended in the background.
 		if (pauseStatus) {
 			isRunning = false;
-			saveHpValue ();
 			saveTimeOnPause();
+			saveHpValue ();
 		} else {
 			isRunning = true;
 			setRecovery();

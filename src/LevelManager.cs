@@ -18,7 +18,7 @@ public class LevelManager : MonoBehaviour {
 	List<string> ageText = new List<string>{ "幼年体", "成長体", "成熟体"};
 
 	/// <summary>
-	/// Starts at High rather than the saved age, so the first RaiseAge wraps to Baby.
+	/// Loaded from the saved age in Start, so the first RaiseAge goes on from it.
 	/// </summary>
 	int age = High;
 	string ageKey = "age";
@@ -33,7 +33,8 @@ public class LevelManager : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		ManagerList.ItemManager.SetHitomiAge (getAge ());
+		age = getAge ();
+		ManagerList.ItemManager.SetHitomiAge (age);
 	}
 	
 	// Update is called once per frame

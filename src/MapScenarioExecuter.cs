@@ -62,7 +62,7 @@ public class MapScenarioExecuter: MonoBehaviour, IAPIDataProcessor
 
     /// <summary>
     /// While another run is active, the new scenario is kept in nextScenario only when setNext is
-    /// true; otherwise it is ignored.
+    /// true, and runs when that run finishes; otherwise it is ignored.
     /// </summary>
     public void Execute(MapScenario struc, bool setNext, bool force)
     {
@@ -252,6 +252,13 @@ public class MapScenarioExecuter: MonoBehaviour, IAPIDataProcessor
         foreach (IStateListener li in ls_listener.ToArray())
         {
             li.NotifiedState(State.Finished);
+        }
+        // The scenario kept by setNext runs now.
+        MapScenario next = nextScenario;
+        nextScenario = null;
+        if (next != null)
+        {
+            Execute(next, true, true);
         }
     }
 }

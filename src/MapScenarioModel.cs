@@ -59,7 +59,7 @@ public class MapScenarioModel
             if (line.StartsWith("<"))
             {
                 // "<Scenario>Intro" splits into "" and "Scenario>Intro". Malformed lines are only
-                // logged, and index 1 is still used.
+                // logged, and index 1 is still used; a tag with no '>' is skipped.
                 string[] tagAndContent = line.Split("<".ToCharArray());
                 if (tagAndContent.Length != 2)
                 {
@@ -70,6 +70,10 @@ public class MapScenarioModel
                 if (tagAndValue.Length != 2)
                 {
                     Debug.LogWarning("Illegal ListScenario grammer ... [" + line + "]");
+                    if (tagAndValue.Length < 2)
+                    {
+                        continue;
+                    }
                 }
 
                 string currentTag = tagAndValue[0];
@@ -220,6 +224,12 @@ public class MapScenarioModel
                 ls_scenario.Add(line);
             }
         }
+        // The last answer of a quiz with no EndQuiz goes to its quiz.
+        if (qstruct != null && tag == "A")
+        {
+            qstruct.AddAnswer(currentScenarioName, ls_scenario);
+            ls_scenario = new List<string>();
+        }
         // Flushes the body still open after the last line, which no later tag would close.
         if (ls_scenario.Count > 0)
         {
@@ -264,8 +274,8 @@ public class MapScenarioModel
     }
 
     /// <summary>
-    /// Expects the keys "skill_name" and "content". A missing key throws KeyNotFoundException,
-    /// which is not caught here.
+    /// Expects the keys "skill_name" and "content"; "skill_type" may be left out. A missing key
+    /// throws KeyNotFoundException, which is not caught here.
     /// </summary>
     public static MapScenarioModel ParseDataFromServer(string jsonstring)
     {
@@ -287,7 +297,7 @@ public class MapScenarioModel
             return null;
         }
 
-        string skillType = (string)json_dic["skill_type"];
+        string skillType = json_dic.ContainsKey("skill_type") ? (string)json_dic["skill_type"] : null;
         string skillContent = (string)json_dic["content"];
 
         try{

@@ -158,10 +158,12 @@ public static class MyJsonParser
 			// The match starts at the colon, so only objects used as values are found, not the
 			// outer brace. The +1 below skips that colon.
 			GetSurroundedIndex(jsonStringConverted, ":{", "}", ref startIndexList, ref endIndexList);
+			// The indices are positions in the text before any object is replaced.
+			string objectSource = jsonStringConverted;
 			for (int i = 0; i < startIndexList.Count; i++)
 			{
 				int valueStartIndex = startIndexList[i] + 1;
-				string objectString = jsonStringConverted.Substring(valueStartIndex, endIndexList[i] - valueStartIndex + 1);
+				string objectString = objectSource.Substring(valueStartIndex, endIndexList[i] - valueStartIndex + 1);
 				convertedObjectStringList.Add(objectString);
 				jsonStringConverted = jsonStringConverted.Replace(objectString, ConvertedObject + i);
 			}
@@ -303,6 +305,11 @@ public static class MyJsonParser
 		// the starts are 0 and 5 and the ends are 11 and 12, so the pair (0,12) is recorded.
 		while (endIndexListStep < endIndexList.Count)
 		{// 波かっこの終了を舐める
+			if (startIndexListStep == startIndexList.Count - 1)
+			{// the last opening brace has none after it, so it pairs with this closing brace
+				bigStartIndexList.Add(startIndexList[startIndexListStep]);
+				bigEndIndexList.Add(endIndexList[endIndexListStep]);
+			}
 			for (int nextStartIndex = startIndexListStep + 1; nextStartIndex < startIndexList.Count; nextStartIndex++)
 			{// 各要素で波かっこの開始を舐める
 				if (startIndexList[nextStartIndex] < endIndexList[endIndexListStep])

@@ -48,8 +48,8 @@ public class RalvaliaClient : MonoBehaviour {
 
 			if (timeElapsed >= timeoutTime)	{
 				timeoutProcess();
-				// Returning early here leaves IsBehaviorRunning unchanged, since that flag is only
-				// cleared after a request completes.
+				// Returning early here leaves IsBehaviorRunning set; OK on the timeout popup
+				// (RetryWWW) clears it.
 				yield break;
 			}
 			yield return 0;

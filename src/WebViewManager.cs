@@ -62,8 +62,6 @@ public class WebViewManager : MonoBehaviour
 
     public void CloseButtonClicked(){
 
-		WebViewManager.Hide ();
-
-		if (WebViewManager.parent == "service_info") {				} else if (WebViewManager.parent == "main") {			SceneManager.LoadScene ("Main");		} else if(WebViewManager.parent == "FirstRun"){			SceneManager.LoadScene ("FirstRun");		}
+		if (WebViewManager.parent == "service_info") {			WebViewManager.Hide ();	} else if (WebViewManager.parent == "main") {			SceneManager.LoadScene ("Main");		} else if(WebViewManager.parent == "FirstRun"){			SceneManager.LoadScene ("FirstRun");		}
     }
 }

@@ -82,6 +82,9 @@ public class MainTests : GameTest
 
         player.RunFor(121f, 0.5f);
         Assert.Equal(6, ManagerList.HPManager.HP);
+        // In the background the app may be ended without quitting: the time of the pause is saved already.
+        Run("pause");
+        Assert.Contains("\"timeOnPause\"", File.ReadAllText(Path.Combine(dataDir, "playerprefs.json")));
 
         Restart();
         PlayerPrefs.SetString("timeOnPause", DateTime.Now.AddMinutes(-40).ToBinary().ToString());

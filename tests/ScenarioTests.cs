@@ -57,6 +57,19 @@ public class ScenarioTests : GameTest
     }
 
     [Fact]
+    public void ASkillStartedAsleepRunsWhenSheWakesBeforeItsScriptHasCome()
+    {
+        PlayerPrefs.SetInt("hp", 5);
+        EnterMain(voice: true);
+        Assert.True(Says(FreeTalk));
+        Run("input UtteranceInput a", "UIManager.SendButtonClicked");
+        Assert.True(player.RunUntil(() => ManagerList.BehaviorManager.CurrentBehavior == BehaviorManager.Sleeping, 3f));
+        player.Execute("LocalScenarioManager.Execute じゃんけん");
+        ManagerList.HPManager.HP = 50;
+        Assert.True(Says("じゃんけんしよう！"));
+    }
+
+    [Fact]
     public void ATextInputBranchTakesTheNextUtteranceInsteadOfTheChat()
     {
         EnterQuietMain();

@@ -33,6 +33,13 @@ public class SpeechTests : GameTest
         Assert.True(Says("-_-こんにちは、名無し！来てくれてうれしいな。"));
         Run("input UtteranceInput 元気？", "UIManager.SendButtonClicked");
         Assert.True(Says("わたしは元気だよ！名無しは元気？？"));
+
+        // A synthesis that fails is asked for again, and the line is spoken once the service answers.
+        server.Failing.Add("textToSpeech");
+        Run("BehaviorManager.Say もう一度");
+        player.RunFor(1f);
+        server.Failing.Clear();
+        Assert.True(Says("もう一度"));
     }
 
     [Fact]

@@ -36,8 +36,13 @@ public class StartTests : GameTest
         Assert.Equal(ServiceInfoManager._termsOfService, view.Url);
         Assert.Equal("WebView", Host.ActiveScene);
 
+        // Closing goes straight back: the service page is not loaded on the way.
+        int servicePages = 0;
+        var servicePage = Host.Scenes["ServiceInfo"];
+        Host.Scenes["ServiceInfo"] = () => { servicePages++; servicePage(); };
         Run("WebViewManager.CloseButtonClicked");
         Assert.Equal("FirstRun", Host.ActiveScene);
+        Assert.Equal(0, servicePages);
         Run("FirstRun.onPrivacyPolicyButtonClicked");
         Assert.Equal(ServiceInfoManager._privacyPolicy, Script<WebViewObject>().Url);
     }

@@ -25,6 +25,17 @@ public class TitleTests : GameTest
     }
 
     [Fact]
+    public void AnItemWhoseBundleFailsIsCountedAndTheLoadingStillCompletes()
+    {
+        server.Failing.Add("hitomi.items.hane_black");
+        Begin("Title");
+        Assert.True(player.RunUntil(StartShown, 20f));
+        Assert.False(HitomiItem.IsItem("hitomi.items.hane_black"));
+        Assert.True(HitomiItem.IsItem("hitomi.items.hane_white"));
+        Assert.Null(Shown("ProgressBar"));
+    }
+
+    [Fact]
     public void NextStartUpWithTheSameRevisionLoadsTheSavedIdsWithoutFetchingThem()
     {
         Begin("Title");

@@ -30,7 +30,7 @@ public sealed partial class StandinServer : IDisposable
     /// <summary>The setting that puts the service in maintenance.</summary>
     public bool Maintenance { get; set; }
 
-    /// <summary>The setting that makes requests of these types (e.g. "check_item_revision") fail with a server error.</summary>
+    /// <summary>The setting that makes requests of these types (e.g. "check_item_revision"), or of these path ends (e.g. "textToSpeech"), fail with a server error.</summary>
     public readonly HashSet<string> Failing = new HashSet<string>();
 
     /// <summary>The setting that makes requests of these types get no answer at all, as a server that does not respond.</summary>
@@ -117,7 +117,7 @@ public sealed partial class StandinServer : IDisposable
     byte[] Route(string path, string body)
     {
         string end = path.Substring(path.LastIndexOf('/') + 1);
-        if (end == "textToSpeech") return TextToSpeech(body);
+        if (end == "textToSpeech") return Failing.Contains(end) ? throw new InvalidOperationException("server error") : TextToSpeech(body);
         var request = body.Length > 0 ? JsonNode.Parse(body)?.AsObject() : null;
         Requests.Add(end + " " + request?["type"]);
         if (Failing.Contains((string)request?["type"] ?? end)) throw new InvalidOperationException("server error");
