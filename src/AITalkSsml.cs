@@ -1,8 +1,10 @@
 using UnityEngine;
+using System.Globalization;
+using System.Security;
 
 /// <summary>
-/// Builds the SSML by string concatenation; text goes in unescaped, so a &lt; or &amp; in AddText
-/// input ends up in the XML as is.
+/// Builds the SSML by string concatenation; AddText escapes its text for XML, so a &lt; or &amp;
+/// is sent as an entity.
 /// </summary>
 public class AITalkSsml
 {
@@ -32,10 +34,9 @@ public class AITalkSsml
 	// range:　 0.0 ~ 2.0, 標準値も同じで強弱の幅を指定
 	public void StartProsody(float pitch, float range, float rate, float volume)
 	{
-		// F1 rounds to one decimal, so pitch 1.04 becomes "1.0". The format uses the current
-		// culture, which may use a comma as the decimal mark.
+		// F1 rounds to one decimal, so pitch 1.04 becomes "1.0", with a dot in every culture.
 		SsmlString += string.Format("<prosody pitch=\"{0}\" range=\"{1}\" rate=\"{2}\" volume=\"{3}\">",
-			pitch.ToString("F1"), range.ToString("F1"), rate.ToString("F1"), volume.ToString("F1"));
+			pitch.ToString("F1", CultureInfo.InvariantCulture), range.ToString("F1", CultureInfo.InvariantCulture), rate.ToString("F1", CultureInfo.InvariantCulture), volume.ToString("F1", CultureInfo.InvariantCulture));
 	}
 
 
@@ -46,7 +47,7 @@ public class AITalkSsml
 
 	public void AddText(string text)
 	{
-		SsmlString += text;
+		SsmlString += SecurityElement.Escape(text);
 	}
 
 	/// <summary>

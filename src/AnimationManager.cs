@@ -609,8 +609,8 @@ public class AnimationManager : MonoBehaviour {
 		var currentZ = checkRotationAngle (axis.transform.localEulerAngles.z);
 
 		// Each frame moves i/step of the way from the starting pose, with about 0.01 s between
-		// frames. For example, step 30 takes about 0.3 s.
-		for (int i=0; i<step; i++) {
+		// frames, the last one onto the target. For example, step 30 takes about 0.3 s.
+		for (int i=0; i<=step; i++) {
 			var diffX = (x - currentX) * i / step;
 			var diffY = (y - currentY) * i / step;
 			var diffZ = (z - currentZ) * i / step;
@@ -668,7 +668,7 @@ public class AnimationManager : MonoBehaviour {
 		var currentY = axis.transform.localPosition.y;
 		var currentZ = axis.transform.localPosition.z;
 
-		for (int i=0; i<step; i++) {
+		for (int i=0; i<=step; i++) {
 			var diffX = (x - currentX) * i / step;
 			var diffY = (y - currentY) * i / step;
 			var diffZ = (z - currentZ) * i / step;

@@ -104,8 +104,7 @@ public class BGMManager : MonoBehaviour
 		if (!dcClip.ContainsKey (clipname)) 
 		{	
 			Debug.LogWarning ("AudioClip name [" + clipname + "] is not found ");
-			// Printing a KeyCollection shows its type name, not the keys.
-			Debug.LogWarning (" Keys ... " + dcClip.Keys);
+			Debug.LogWarning (" Keys ... " + string.Join (", ", new List<string> (dcClip.Keys).ToArray ()));
 			
 			return false;					
 		}

@@ -104,8 +104,8 @@ public class DialogManager : MonoBehaviour
 
 	public void DeleteLog ()
 	{
-		// This only removes the stored key. logList in memory keeps its entries, and the next
-		// AddSpeechLog saves them again.
+		// The list in memory is emptied too, so the next AddSpeechLog does not save it again.
 		PlayerPrefs.DeleteKey (logPrefsKey);
+		logList.Clear ();
 	}
 }

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Fade overlay. A blackout removes the Animator so the full black color is held, and FreeBlackout
-/// adds the Animator back.
+/// (or the next flash or blackout) adds the Animator back.
 /// </summary>
 public class Overlay : MonoBehaviour {
         private Image overlayImage;
@@ -26,6 +26,7 @@ public class Overlay : MonoBehaviour {
         }
 
         public void FlashOverlay() {
+                if (overlayAnimator == null) addAnimator();
                 gameObject.SetActive(true);
                 Color c = GetComponent<Image>().color;
                 overlayImage.color = new Color(c.r, c.g, c.b, 0.1f);
@@ -34,6 +35,7 @@ public class Overlay : MonoBehaviour {
 
         public void BlackoutOverlay() {
                 Debug.Log("blackout");
+                if (overlayAnimator == null) addAnimator();
                 gameObject.SetActive(true);
                 Color c = overlayImage.color;
                 overlayImage.color = new Color(c.r, c.g, c.b, 0.1f);
@@ -58,7 +60,7 @@ public class Overlay : MonoBehaviour {
         /// that path.
         /// </summary>
         public void FreeBlackout() {
-                addAnimator();
+                if (overlayAnimator == null) addAnimator();
                 useBlackout = false;
                 overlayAnimator.Play("FreeBlackout");
         }

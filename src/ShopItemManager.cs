@@ -287,7 +287,7 @@ public class ShopItemManager : MonoBehaviour
 
 						if (this.currentCatgory == "hitomi")
 						{
-							if(!userItemIdList.Contains(itemId) )
+							if(!userItemIdList.Contains(itemId) || userItemList [itemId] <= 0)
 							{
 								runningCoroutine.Add (itemId);
 								StartCoroutine (this.createHitomiButton (itemId, false));
@@ -295,7 +295,7 @@ public class ShopItemManager : MonoBehaviour
 							}
 						} else
 						{
-							if(!userItemIdList.Contains(itemId) )
+							if(!userItemIdList.Contains(itemId) || userItemList [itemId] <= 0)
 							{
 								runningCoroutine.Add (itemId);
 								StartCoroutine (this.createItemButton (itemId, false));

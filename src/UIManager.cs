@@ -60,6 +60,7 @@ public class UIManager : MonoBehaviour {
 	private Image InputTypeImage;
 	private bool previousInputFocused;
 	private bool isActionButtionsDisplayed = false;
+	private Coroutine actionButtonsCoroutine;
 	
 	/*	==================================
 	 * 　　　　　　Utterances
@@ -547,9 +548,12 @@ public class UIManager : MonoBehaviour {
 			FoodMeter.fillAmount = value / 100;
 			break;
 		case 1: // Life
-			// Setting the Life meter also resets the placeholder text to the default chat prompt.
+			// Setting the Life meter also resets the placeholder text to the default chat prompt,
+			// in text input mode.
 			LifeMeter.fillAmount = value / 100;
-			InputPlaceHolder.text = defaultPlaceHolder;
+			if (ManagerList.UserManager.InputType == UserManager.TEXT_INPUT) {
+				InputPlaceHolder.text = defaultPlaceHolder;
+			}
 			break;
 		case 2: // Touch
 			TouchMeter.fillAmount = value / 100;
@@ -865,8 +869,7 @@ public class UIManager : MonoBehaviour {
 	}
 
 	public IEnumerator ShowActionButtons() {
-		// The flag is already set by ToggleActionButtons; both coroutines write scale without
-		// stopping each other, so fast toggles can leave buttons half shown.
+		// The flag is already set by ToggleActionButtons, which stops a hide still running.
 		isActionButtionsDisplayed = true;
 		ActionMenuText.text = actionMenuClose;
 		for (int i = 0; i < actionButtonList.Count; i++) {
@@ -886,12 +889,14 @@ public class UIManager : MonoBehaviour {
 	}
 
 	public void ToggleActionButtons() {
+		// The show or hide still running stops, so the buttons follow the label.
+		if (actionButtonsCoroutine != null) StopCoroutine (actionButtonsCoroutine);
 		if (isActionButtionsDisplayed) {
 			isActionButtionsDisplayed = false;
-			StartCoroutine (HideActionButtons ());
+			actionButtonsCoroutine = StartCoroutine (HideActionButtons ());
 		} else {
 			isActionButtionsDisplayed = true;
-			StartCoroutine (ShowActionButtons ());
+			actionButtonsCoroutine = StartCoroutine (ShowActionButtons ());
 		}
 	}
 

@@ -44,7 +44,7 @@ public class PanelsTests : GameTest
         Assert.True(Says("へー、おやつってプリンが好き！なんだね！"));
         Assert.True(Says("教えてくれてありがとう"));
         Assert.Equal("1/5", TextOf("keywordCount"));
-        // She slid aside (the slide goes step by step, nearly all the way).
+        // She slid aside (the slide goes step by step).
         Assert.Equal(-1f, AxisMap.GetBodyPart(AxisMap.Body).transform.localPosition.x, 1);
         // A word already taught stays as it is; an empty word is not saved.
         Run("input keywordInput おやつ", "input UtteranceInput ケーキ", "UIManager.SendButtonClicked", "input keywordInput ", "input UtteranceInput なにもない", "UIManager.SendButtonClicked");
@@ -80,6 +80,13 @@ public class PanelsTests : GameTest
         EnterMain();
         Run("PopupManager.PopupLog");
         Assert.StartsWith("ひとみ : " + FreeTalk + "\n名無し : こんにちは\nひとみ : こんにちは、名無し！来てくれてうれしいな。\n", TextOf("logText"));
+
+        // A deleted log keeps only what is said after it.
+        Run("DialogManager.DeleteLog", "input UtteranceInput 元気？", "UIManager.SendButtonClicked");
+        Assert.True(Says("わたしは元気だよ！名無しは元気？？"));
+        Run("PopupManager.PopupLog");
+        Assert.DoesNotContain("こんにちは", TextOf("logText"));
+        Assert.Contains("名無し : 元気？\nひとみ : わたしは元気だよ！名無しは元気？？\n", TextOf("logText"));
     }
 
     [Fact]

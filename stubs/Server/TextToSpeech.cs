@@ -20,7 +20,7 @@ public sealed partial class StandinServer
         if (!prosody.Success) throw new InvalidOperationException("no prosody in the SSML");
         float Value(int group) => float.Parse(prosody.Groups[group].Value.Replace(',', '.'), CultureInfo.InvariantCulture);
         float pitch = Value(1), rate = Value(3), volume = Value(4);
-        string text = prosody.Groups[5].Value;
+        string text = System.Net.WebUtility.HtmlDecode(prosody.Groups[5].Value);
         Spoken.Add(string.Format(CultureInfo.InvariantCulture, "pitch={0:F1} range={1:F1} rate={2:F1} volume={3:F1} {4}", pitch, Value(2), rate, volume, text));
         var start = new ProcessStartInfo("espeak-ng") { RedirectStandardOutput = true, RedirectStandardError = true };
         // "--" ends the options: a text that starts with '-' is still read as text.
