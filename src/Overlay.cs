@@ -26,7 +26,7 @@ public class Overlay : MonoBehaviour {
         }
 
         public void FlashOverlay() {
-                if (overlayAnimator == null) addAnimator();
+                addAnimator();
                 gameObject.SetActive(true);
                 Color c = GetComponent<Image>().color;
                 overlayImage.color = new Color(c.r, c.g, c.b, 0.1f);
@@ -35,7 +35,7 @@ public class Overlay : MonoBehaviour {
 
         public void BlackoutOverlay() {
                 Debug.Log("blackout");
-                if (overlayAnimator == null) addAnimator();
+                addAnimator();
                 gameObject.SetActive(true);
                 Color c = overlayImage.color;
                 overlayImage.color = new Color(c.r, c.g, c.b, 0.1f);
@@ -60,7 +60,7 @@ public class Overlay : MonoBehaviour {
         /// that path.
         /// </summary>
         public void FreeBlackout() {
-                if (overlayAnimator == null) addAnimator();
+                addAnimator();
                 useBlackout = false;
                 overlayAnimator.Play("FreeBlackout");
         }
@@ -76,7 +76,11 @@ public class Overlay : MonoBehaviour {
                 gameObject.SetActive(active);
         }
 
+        /// <summary>
+        /// Adds the Animator only when a blackout has removed it.
+        /// </summary>
         private void addAnimator() {
+                if (overlayAnimator != null) return;
                 overlayAnimator = gameObject.AddComponent<Animator>();
                 overlayAnimator.runtimeAnimatorController = Resources.Load("Animations/Overlay", typeof(RuntimeAnimatorController)) as RuntimeAnimatorController;
         }
