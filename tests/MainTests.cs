@@ -234,5 +234,9 @@ public class MainTests : GameTest
         Assert.True(player.RunUntil(() => Shown("flashBack") is not null, 2f));
         Assert.True(player.RunUntil(() => TextOf("flashText") == "おや。", 3f));
         Assert.True(player.RunUntil(() => TextOf("flashText") == "おや。。。。？", 2f));
+
+        // Her age goes on from the saved one (成長体 by default) to the next.
+        Run("LevelManager.RaiseAge");
+        Assert.True(player.RunUntil(() => TextOf("ageText") == "成熟体", 3f));
     }
 }

@@ -58,6 +58,9 @@ public class PanelsTests : GameTest
         Run("input UtteranceInput おやつ", "UIManager.SendButtonClicked");
         Assert.True(Says("プリンが好き！"));
         Assert.Equal(sent, server.Requests.Count);
+        Run("PopupManager.PopupKeyword");
+        Assert.Equal("おやつ : プリンが好き！\n", TextOf("keywordText"));
+        Run("PopupManager.CloseKeyword");
 
         foreach (var word in new[] { "a", "b", "c", "d" }) UserKeywordList.SetKeywordSet(word, word);
         Run("UIManager.onKeywordButtonClicked");
@@ -87,6 +90,10 @@ public class PanelsTests : GameTest
         Run("PopupManager.PopupLog");
         Assert.DoesNotContain("こんにちは", TextOf("logText"));
         Assert.Contains("名無し : 元気？\nひとみ : わたしは元気だよ！名無しは元気？？\n", TextOf("logText"));
+        // Closing the log goes back to the menu.
+        Run("PopupManager.CloseLog");
+        Assert.Null(Shown("LogPanel"));
+        Assert.NotNull(Shown("MenuPanel"));
     }
 
     [Fact]

@@ -50,10 +50,14 @@ public class ScenarioTests : GameTest
         Assert.True(Says("じゃんけんしよう！"));
         Assert.True(player.RunUntil(() => ShownChoices().Length == 3, 2f));
         Assert.Equal(new[] { "グー", "チョキ", "パー" }, ShownChoices());
+        // A scenario fetched from the server meanwhile is kept, and runs when this one ends.
+        Run("MapScenarioExecuter.ExecuteFromServer おはなし");
+        player.RunFor(1f);
         Run("PopupManager.onChoice2Clicked");
         Assert.True(Says("わたしはグー！わたしの勝ち！"));
         Assert.True(player.RunUntil(() => !Scenarios.IsRunning(), 2f));
         Assert.Null(Shown("ChoicePanel"));
+        Assert.True(Says("お話を三つするね。"));
     }
 
     [Fact]
