@@ -150,7 +150,7 @@ public class DataLoader : MonoBehaviour
 	void Update ()
 	{
 		if (Input.GetKeyDown (KeyCode.Escape) && Application.platform == RuntimePlatform.Android) {
-            ManagerList.PopupManager.Popup (20);
+            ManagerList.PopupManager.Popup (AlertTextList.AppQuit);
 		}
     }
 
@@ -385,7 +385,7 @@ public class DataLoader : MonoBehaviour
     private void errorProcess ()
     {
         Debug.Log("WWW timeout");
-        ManagerList.PopupManager.PopupError(AlertTextList.PopupText[13]);
+        ManagerList.PopupManager.PopupError(AlertTextList.PopupText[AlertTextList.RetryWWW]);
     }
 
     /// <summary>

@@ -102,9 +102,9 @@ public class GatyaManager : MonoBehaviour {
 	{
 		if (ManagerList.GatyaType.GetDrawType () == GatyaConst.GATYA_TYPE_RARE) {
 			// A rare draw asks for 10 diamonds. Every other draw type asks for 5.
-			ManagerList.PopupManager.PopupDiamondConfirm (10, null, 5);
+			ManagerList.PopupManager.PopupDiamondConfirm (10, null, AlertTextList.Gatya);
 		} else {
-			ManagerList.PopupManager.PopupDiamondConfirm (5, null, 5);
+			ManagerList.PopupManager.PopupDiamondConfirm (5, null, AlertTextList.Gatya);
 		}
 	}
 

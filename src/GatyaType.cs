@@ -46,7 +46,7 @@ public class GatyaType : MonoBehaviour {
 	/// </summary>
 	private bool CheckDiamondNum(int useNum){
 		if(!_diamond.CheckDiamondNumForBuy (useNum)){
-			ManagerList.PopupManager.PopupDiamondConfirm (useNum, null, 8);
+			ManagerList.PopupManager.PopupDiamondConfirm (useNum, null, AlertTextList.BuyDiamond);
 			return false;
 		}
 		return true;
@@ -58,21 +58,21 @@ public class GatyaType : MonoBehaviour {
     public void onGatyaType0Clicked() {
         gatyaType = GatyaConst.GATYA_TYPE_EVENT;
 		if (CheckDiamondNum (diamondNumRare)) {
-			ManagerList.PopupManager.PopupDiamondConfirm (diamondNumRare, null, 5);
+			ManagerList.PopupManager.PopupDiamondConfirm (diamondNumRare, null, AlertTextList.Gatya);
 		}
 	}
 
     public void onGatyaType1Clicked() {
         gatyaType = GatyaConst.GATYA_TYPE_RARE;
 		if (CheckDiamondNum (diamondNumRare)) {
-			ManagerList.PopupManager.PopupDiamondConfirm (diamondNumRare, null, 5);
+			ManagerList.PopupManager.PopupDiamondConfirm (diamondNumRare, null, AlertTextList.Gatya);
 		}
     }
 
     public void onGatyaType2Clicked() {
         gatyaType = GatyaConst.GATYA_TYPE_NORMAL;
 		if (CheckDiamondNum (diamondNumNormal)) {
-			ManagerList.PopupManager.PopupDiamondConfirm (diamondNumNormal, null, 5);
+			ManagerList.PopupManager.PopupDiamondConfirm (diamondNumNormal, null, AlertTextList.Gatya);
 		}
     }
 

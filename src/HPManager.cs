@@ -234,7 +234,7 @@ public class HPManager : MonoBehaviour {
 
 	IEnumerator showPopup(){
 		yield return new WaitForSeconds (3);
-		ManagerList.PopupManager.Popup (19);
+		ManagerList.PopupManager.Popup (AlertTextList.AdsRecovery);
 	}
 
 	float GetRatio(){
@@ -376,9 +376,9 @@ public class HPManager : MonoBehaviour {
 		_diamond = DiamondManager.Instance;
 		Debug.Log (_diamond._currentFreeNum);
 		if (!_diamond.CheckDiamondNumForBuy (recoverHpPrice))
-			ManagerList.PopupManager.PopupDiamondConfirm (recoverHpPrice, null, 8);
+			ManagerList.PopupManager.PopupDiamondConfirm (recoverHpPrice, null, AlertTextList.BuyDiamond);
 		else
-			ManagerList.PopupManager.PopupDiamondConfirm (recoverHpPrice, null, 17);
+			ManagerList.PopupManager.PopupDiamondConfirm (recoverHpPrice, null, AlertTextList.RecoverHp);
 	}
 
 	public void ConfirmExtendHpMax () {
@@ -391,9 +391,9 @@ public class HPManager : MonoBehaviour {
 		_diamond = DiamondManager.Instance;
 		Debug.Log (_diamond._currentFreeNum);
 		if (!_diamond.CheckDiamondNumForBuy (addHpPrice))
-			ManagerList.PopupManager.PopupDiamondConfirm (addHpPrice, null, 8);
+			ManagerList.PopupManager.PopupDiamondConfirm (addHpPrice, null, AlertTextList.BuyDiamond);
 		else
-			ManagerList.PopupManager.PopupDiamondConfirm (addHpPrice, null, 11);
+			ManagerList.PopupManager.PopupDiamondConfirm (addHpPrice, null, AlertTextList.AddHp);
 	}
 
 	public void PrepareForRecoverHP () {

@@ -206,7 +206,7 @@ public class HitomisListManager : MonoBehaviour
 		
 	private void sellItem(string itemId){
 		selectedItemId = itemId;
-		ManagerList.PopupManager.Popup(12);
+		ManagerList.PopupManager.Popup(AlertTextList.SellItem);
 	}
 
 	private void setIndexText(int itemCount, int allItemCount) {

@@ -72,7 +72,7 @@ public class RalvaliaClient : MonoBehaviour {
 	// タイムアウト時の処理本体
 	private void timeoutProcess(){
 		Debug.Log("WWW timeout");
-		ManagerList.PopupManager.PopupSimple(13);
+		ManagerList.PopupManager.PopupSimple(AlertTextList.RetryWWW);
 	}
 
 	// エラー時の処理本体

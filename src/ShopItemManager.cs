@@ -474,7 +474,7 @@ public class ShopItemManager : MonoBehaviour
 			this.SaveAndReturn ();
 		} else
 		{
-			ManagerList.PopupManager.Popup (18);
+			ManagerList.PopupManager.Popup (AlertTextList.NotAcquiredItem);
 		}
 	}
 

@@ -160,12 +160,12 @@ public class SkillListManager : MonoBehaviour
 		// the name is stored first so the mode 9 popup can read selectedSkillName.
 		if(!_diamond.CheckDiamondNumForBuy (rareSkillPrice))
 		{
-			ManagerList.PopupManager.PopupDiamondConfirm (rareSkillPrice, null, 8);
+			ManagerList.PopupManager.PopupDiamondConfirm (rareSkillPrice, null, AlertTextList.BuyDiamond);
 		}
 		else
 		{
 			selectedSkillName = skillName;
-			ManagerList.PopupManager.PopupDiamondConfirm (rareSkillPrice, null, 9);
+			ManagerList.PopupManager.PopupDiamondConfirm (rareSkillPrice, null, AlertTextList.BuySkill);
 		}
 	}
 

@@ -133,7 +133,7 @@ public class TouchManager : MonoBehaviour {
                     Collider2D col = Physics2D.OverlapPoint(clickPoint);
                     if (col != null)
                     {
-                        ManagerList.PopupManager.PopupThree(17);
+                        ManagerList.PopupManager.PopupThree(AlertTextList.RecoverHp);
                     }
 
                 }
@@ -152,7 +152,7 @@ public class TouchManager : MonoBehaviour {
                     Collider2D col = Physics2D.OverlapPoint(clickPoint);
                     if (col != null)
                     {
-                        ManagerList.PopupManager.PopupThree(17);
+                        ManagerList.PopupManager.PopupThree(AlertTextList.RecoverHp);
                     }
                 }
 

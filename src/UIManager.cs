@@ -566,15 +566,15 @@ public class UIManager : MonoBehaviour {
 	// --------------- Any Meter Process ---------------
 	public void FoodMeterClicked() {
 		Debug.Log("food meter is clicked");
-		ManagerList.PopupManager.Popup(0);
+		ManagerList.PopupManager.Popup(AlertTextList.GiveFood);
 	}
 
 	public void LifeMeterClicked() {
 		Debug.Log("sleep meter is clicked");
 		if (ManagerList.BehaviorManager.CurrentBehavior == BehaviorManager.Sleeping) {
-			ManagerList.PopupManager.Popup(2);
+			ManagerList.PopupManager.Popup(AlertTextList.Awake);
 		} else {
-			ManagerList.PopupManager.Popup(1);
+			ManagerList.PopupManager.Popup(AlertTextList.Sleep);
 		}
 	}
 
@@ -592,7 +592,7 @@ public class UIManager : MonoBehaviour {
 	/// </summary>
 	public void NotificationClicked() {
 		Debug.Log ("notification is clicked");
-		ManagerList.PopupManager.Popup (4);
+		ManagerList.PopupManager.Popup (AlertTextList.Question);
 	}
 
 	public void StartQuestionnaire() {
@@ -659,7 +659,7 @@ public class UIManager : MonoBehaviour {
 		if (_storyFlag) {
 			SceneManager.LoadScene ("Scenario");
 		} else {
-			ManagerList.PopupManager.PopupDiamondConfirm (5, "Scenario",6);
+			ManagerList.PopupManager.PopupDiamondConfirm (5, "Scenario",AlertTextList.Story);
 		}
 	}
 
@@ -840,7 +840,7 @@ public class UIManager : MonoBehaviour {
 	}
 
 	public void WrongiOSVersionAlert(string status) {
-		ManagerList.PopupManager.PopupSimple (14);
+		ManagerList.PopupManager.PopupSimple (AlertTextList.WrongIosVersion);
 	}
 
 	public void SetSendButtonText(int type) {
@@ -901,7 +901,7 @@ public class UIManager : MonoBehaviour {
 	}
 
 	public void onShareButtonClicked() {
-		ManagerList.PopupManager.Popup (15);
+		ManagerList.PopupManager.Popup (AlertTextList.TakePicture);
 	}
 
 	// -------------- Animation Functions -------------
@@ -914,7 +914,7 @@ public class UIManager : MonoBehaviour {
 	}
 
     public void onHpMeterClicked() {
-        ManagerList.PopupManager.PopupThree(17);
+        ManagerList.PopupManager.PopupThree(AlertTextList.RecoverHp);
     }
 
     public void SetHpMeterText(string text) {
