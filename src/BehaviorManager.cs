@@ -208,8 +208,8 @@ public class BehaviorManager : MonoBehaviour {
     {
 
         if(!ManagerList.HPManager.isSleeping){
-            // State 2 speaks with a lower pitch and rate (0.9); -1 values leave the default.
-            if (ManagerList.HitomiManager.HitomiState == 2)
+            // Sleepy speaks with a lower pitch and rate (0.9); -1 values leave the default.
+            if (ManagerList.HitomiManager.HitomiState == HitomiManager.Sleepy)
             {
                 Say(utterance, type, 0.9f, -1.0f, 0.9f, -1.0f);
                 return;
@@ -362,7 +362,7 @@ public class BehaviorManager : MonoBehaviour {
 			// the queue.
 			if (ManagerList.BehaviorManager.CurrentBehavior == Sleeping)
 				return;
-			ManagerList.HitomiManager.SetState(2);
+			ManagerList.HitomiManager.SetState(HitomiManager.Sleepy);
 			ManagerList.SoundManager.AddSpeech("眠いよ。。。", string.Empty);
 		}));
 	}

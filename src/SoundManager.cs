@@ -234,10 +234,10 @@ public class SoundManager : MonoBehaviour {
                         CurrentUtterance = speech.Content;
                         CurrentSpeechSound = speech.SpeechVoice;
 
-                        // State 7 keeps its own behavior; in any other state, behavior 1 is set
+                        // Slipping keeps its own behavior; in any other state, Speaking is set
                         // while the character speaks.
-                        if (!ManagerList.BehaviorManager.CheckCurrentState(7)) {
-                                ManagerList.BehaviorManager.CurrentBehavior = 1;
+                        if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorManager.Slipping)) {
+                                ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Speaking;
                         }
 
                         ManagerList.UIManager.SetHitomiUtterance(speech.Content);
@@ -253,8 +253,8 @@ public class SoundManager : MonoBehaviour {
                 IsSpeaking = true;
                 CurrentUtterance = speech.Content;
                 CurrentSpeechSound = speech.SpeechVoice;
-                if (!ManagerList.BehaviorManager.CheckCurrentState(7)) {
-                        ManagerList.BehaviorManager.CurrentBehavior = 1;	
+                if (!ManagerList.BehaviorManager.CheckCurrentState(BehaviorManager.Slipping)) {
+                        ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Speaking;	
                 }
                 
                 Player.PlaySound(speech.SpeechVoice);
@@ -286,7 +286,7 @@ public class SoundManager : MonoBehaviour {
                 string speechType = SQueue.GetContentType();
                 
                 SQueue.Delete();
-                ManagerList.BehaviorManager.CurrentBehavior = 0;
+                ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Nothing;
                 ManagerList.BehaviorManager.IsBehaviorRunning = false;
 
                 if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Main") {

@@ -122,7 +122,7 @@ public class TouchManager : MonoBehaviour {
         else
         {
             //ドキドキゲス中
-            if (ManagerList.BehaviorManager.CurrentBehavior == 2)
+            if (ManagerList.BehaviorManager.CurrentBehavior == BehaviorManager.Sleeping)
             {
                 // In this state, taps on any collider open a popup instead of driving animations.
                 ManagerList.AnimationManager.IsSelfAnimationPlaying = false;
@@ -184,21 +184,22 @@ public class TouchManager : MonoBehaviour {
         if (Input.GetMouseButtonUp(0))
         {
             TouchUpped();
-            // The release is handled first, so the reset to 0 happens before the check below.
-            // TouchUpped has already cleared IsHitomiTouched, so the behavior is not set back to 9
-            // in the same frame.
-            if (ManagerList.BehaviorManager.CurrentBehavior == 9)
+            // The release is handled first, so the reset to Nothing happens before the check below.
+            // TouchUpped has already cleared IsHitomiTouched, so the behavior is not set back to
+            // Touched in the same frame.
+            if (ManagerList.BehaviorManager.CurrentBehavior == BehaviorManager.Touched)
             {
-                ManagerList.BehaviorManager.CurrentBehavior = 0;
+                ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Nothing;
             }
 
 
         }
 
-        // While a touch is held and the current behavior is 0, it is held at 9 until release.
-        if (this.IsHitomiTouched && ManagerList.BehaviorManager.CurrentBehavior == 0)
+        // While a touch is held and the current behavior is Nothing, it is held at Touched
+        // until release.
+        if (this.IsHitomiTouched && ManagerList.BehaviorManager.CurrentBehavior == BehaviorManager.Nothing)
         {
-            ManagerList.BehaviorManager.CurrentBehavior = 9;
+            ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Touched;
         }
     }
 
@@ -321,7 +322,7 @@ public class TouchManager : MonoBehaviour {
             // 21 = 51, which frees her from the slip and releases the touch at once.
             if (distance > 50)
             {
-                ManagerList.BehaviorManager.CurrentBehavior = 0;
+                ManagerList.BehaviorManager.CurrentBehavior = BehaviorManager.Nothing;
 
                 BehaviorManager.IsSlipping = false;
                 ManagerList.AnimationManager.InitializeAxes();

@@ -143,11 +143,11 @@ public class UserManager : MonoBehaviour {
             }
 
             //レアスカウト中なら呼ばれないようにしたい
-            if (!ManagerList.BehaviorManager.CheckCurrentState (2)) {
+            if (!ManagerList.BehaviorManager.CheckCurrentState (BehaviorManager.Sleeping)) {
 				//free
 				if (UnityEngine.SceneManagement.SceneManager.GetActiveScene ().name == "Main") {
 					// Only applies in the Main scene, and only when no local scenario is running
-					// and the behavior state is not 2.
+					// and the behavior state is not Sleeping.
 					if (ManagerList.HPManager.GetGapTimeSincePause ().TotalMinutes > freeThr){
 						SetFirstFree (true);
 						ManagerList.PopupManager.PopupDisablePanel ();
@@ -169,7 +169,7 @@ public class UserManager : MonoBehaviour {
         // Returns an empty list when nothing has been saved, so CurrentItemList is never null
         // after Awake.
         CurrentItemList = PrefsUtility.LoadList<string>(currentItemKey);
-        InputType = PlayerPrefs.GetInt(inputTypeKeyName,0);
+        InputType = PlayerPrefs.GetInt(inputTypeKeyName,TEXT_INPUT);
         BotName = PlayerPrefs.GetString(nameKeyBotName, defaultBotName);
     }
 
