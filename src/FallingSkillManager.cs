@@ -34,7 +34,7 @@ public class FallingSkillManager : MonoBehaviour {
 	/// -1 marks a diamond ball throughout this class.
 	/// </summary>
 	public void DropDiamond(){
-		generateSkillBall (-1);
+		generateSkillBall (SkillList.Diamond);
 	}
 	
 	private float drawTime = 0f;
@@ -73,7 +73,7 @@ public class FallingSkillManager : MonoBehaviour {
 		}
 		
 		GameObject skillBallObj;
-		if (skillType == -1) {
+		if (skillType == SkillList.Diamond) {
 			skillBallObj = Object.Instantiate (this.DiamondBall) as GameObject;
 			skillBallObj.GetComponent<SkillBallScript> ().Initialize (skillType);
 		} else if (skillType >= SkillList.SkillName.Length) {
@@ -116,26 +116,26 @@ public class FallingSkillManager : MonoBehaviour {
 	{
         switch (skillType)
         {
-			case -1:
+			case SkillList.Diamond:
 				this.diamond.Increment (1, DiamondManager.FreeCoin, true, true);
 				ManagerList.UIManager.PlayDiamondAnimation();
 				SoundEffectManager.Instance.Play(SoundEffectManager.Instance.clipGachaGetRare);
 				break;
-            case 0:
+            case SkillList.Say:
                 break;
-            case 1:
+            case SkillList.HighVoice:
                 ManagerList.BehaviorManager.Say("きええええええええええええええええええええええええええええ", "HighVoice");
                 break;
-            case 2:
+            case SkillList.LowVoice:
                 ManagerList.BehaviorManager.Say("うおおおおおおおおおおおおおおおおおおおおおおおおお", "LowVoice");
                 break;
-            case 3:
+            case SkillList.FastVoice:
                 ManagerList.BehaviorManager.Say("生麦生米生卵生麦生米生卵生麦生米生卵", "FastVoice");
                 break;
-            case 4:
+            case SkillList.Food:
                 ManagerList.BehaviorManager.Eat();
                 break;
-            case 5:
+            case SkillList.Joke:
                 ManagerList.BehaviorManager.PlayGestureAndVoice(null, "一発ギャグやりまーす！");
                 ManagerList.BehaviorManager.PlayGestureAndVoice("inochi", "いのち！！");
                 break;
