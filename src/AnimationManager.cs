@@ -34,7 +34,7 @@ public class AnimationManager : MonoBehaviour {
 
 		ManagerList.AnimationManager = this;
 
-		HitomiAnimator = AxisMap.GetBodyPart (0).GetComponent<Animator>();
+		HitomiAnimator = AxisMap.GetBodyPart (AxisMap.Hitomi).GetComponent<Animator>();
 		NotPlayingHash = Animator.StringToHash ("Base Layer.NotPlaying");
 
 		InitializeAnimationList ();
@@ -72,7 +72,7 @@ public class AnimationManager : MonoBehaviour {
 
 	public void Test ()
 	{
-		Debug.Log (AxisMap.GetBodyPart (2).transform.localEulerAngles.z);
+		Debug.Log (AxisMap.GetBodyPart (AxisMap.Head).transform.localEulerAngles.z);
 	}
 	// Update is called once per frame
 	void Update () {
@@ -199,12 +199,12 @@ public class AnimationManager : MonoBehaviour {
 		// gives 22.5.
 		val = val * 90f- 45f;
 
-		// Axes 3 and 5 only accept bends in one direction each, so rolls the other way are
+		// The upper arms only accept bends in one direction each, so rolls the other way are
 		// dropped.
-		if (rotateAxis == 3 && val > 0) {
+		if (rotateAxis == AxisMap.RightUpperArm && val > 0) {
 			return;
 		}
-		if (rotateAxis == 5 && val < 0) {
+		if (rotateAxis == AxisMap.LeftUpperArm && val < 0) {
 			return;
 		}
 
@@ -296,31 +296,31 @@ public class AnimationManager : MonoBehaviour {
 		RemoveAnimator ();
 		if (isOn) {
 			InitializeAxes ();
-			// Part 1 is moved by position, and axes 1 to 10 by rotation. A single value means a
-			// rotation about z.
-			moveParts (1, 0f, -1f, 0f);
-			moveAxis (1, 3f);
-			moveAxis (2, 5f);
-			moveAxis (3, 10f);
-			moveAxis (4, 60f);
-			moveAxis (5, -15f);
-			moveAxis (6, -55f);
-			moveAxis (7, 90f, 0f, 0f);
-			moveAxis (8, -90f, 0f, 0f);
-			moveAxis (9, 90f, 0f, 0f);
-			moveAxis (10, -90f, 0f, 0f);
+			// The body is moved by position, and every part from the body to the left calf is
+			// rotated. A single value means a rotation about z.
+			moveParts (AxisMap.Body, 0f, -1f, 0f);
+			moveAxis (AxisMap.Body, 3f);
+			moveAxis (AxisMap.Head, 5f);
+			moveAxis (AxisMap.RightUpperArm, 10f);
+			moveAxis (AxisMap.RightForeArm, 60f);
+			moveAxis (AxisMap.LeftUpperArm, -15f);
+			moveAxis (AxisMap.LeftForeArm, -55f);
+			moveAxis (AxisMap.RightThigh, 90f, 0f, 0f);
+			moveAxis (AxisMap.RightCalf, -90f, 0f, 0f);
+			moveAxis (AxisMap.LeftThigh, 90f, 0f, 0f);
+			moveAxis (AxisMap.LeftCalf, -90f, 0f, 0f);
 		} else {
-			moveParts (1, 0f, 0f, 0f);
-			moveAxis (1, 0f);
-			moveAxis (2, 0f);
-			moveAxis (3, 0f);
-			moveAxis (4, 0f);
-			moveAxis (5, 0f);
-			moveAxis (6, 0f);
-			moveAxis (7, 0f, 0f, 0f);
-			moveAxis (8, 0f, 0f, 0f);
-			moveAxis (9, 0f, 0f, 0f);
-			moveAxis (10, 0f, 0f, 0f);
+			moveParts (AxisMap.Body, 0f, 0f, 0f);
+			moveAxis (AxisMap.Body, 0f);
+			moveAxis (AxisMap.Head, 0f);
+			moveAxis (AxisMap.RightUpperArm, 0f);
+			moveAxis (AxisMap.RightForeArm, 0f);
+			moveAxis (AxisMap.LeftUpperArm, 0f);
+			moveAxis (AxisMap.LeftForeArm, 0f);
+			moveAxis (AxisMap.RightThigh, 0f, 0f, 0f);
+			moveAxis (AxisMap.RightCalf, 0f, 0f, 0f);
+			moveAxis (AxisMap.LeftThigh, 0f, 0f, 0f);
+			moveAxis (AxisMap.LeftCalf, 0f, 0f, 0f);
 		}
 		AddAnimator ();
 	}
@@ -341,9 +341,9 @@ public class AnimationManager : MonoBehaviour {
 		// AddAnimator.
 		RemoveAnimator ();
 
-		StartCoroutine (moveAxisAnimation (2, 0, 0, rotX, step));
-		StartCoroutine (moveAxisAnimation (4, 0, rotY, 0, step));
-		StartCoroutine (moveAxisAnimation (6, 0, rotY, 0, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.Head, 0, 0, rotX, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.RightForeArm, 0, rotY, 0, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.LeftForeArm, 0, rotY, 0, step));
 	}
 
 	public void SetTouching (bool isTouch)
@@ -365,36 +365,36 @@ public class AnimationManager : MonoBehaviour {
 	public void InitializeAxes ()
 	{
 		RemoveAnimator ();
-		moveParts (1, 0f, 0f, 0f);
-		moveAxis (1, 0f, 0f, 0f);
-		moveAxis (11, 0f, 0f, 0f);
-		moveAxis (2, 0f, 0f, 0f);
-		moveAxis (3, 0f, 0f, 0f);
-		moveAxis (4, 0f, 0f, 0f);
-		moveAxis (5, 0f, 0f, 0f);
-		moveAxis (6, 0f, 0f, 0f);
-		moveAxis (7, 0f, 0f, 0f);
-		moveAxis (8, 0f, 0f, 0f);
-		moveAxis (9, 0f, 0f, 0f);
-		moveAxis (10, 0f, 0f, 0f);
+		moveParts (AxisMap.Body, 0f, 0f, 0f);
+		moveAxis (AxisMap.Body, 0f, 0f, 0f);
+		moveAxis (AxisMap.Neck, 0f, 0f, 0f);
+		moveAxis (AxisMap.Head, 0f, 0f, 0f);
+		moveAxis (AxisMap.RightUpperArm, 0f, 0f, 0f);
+		moveAxis (AxisMap.RightForeArm, 0f, 0f, 0f);
+		moveAxis (AxisMap.LeftUpperArm, 0f, 0f, 0f);
+		moveAxis (AxisMap.LeftForeArm, 0f, 0f, 0f);
+		moveAxis (AxisMap.RightThigh, 0f, 0f, 0f);
+		moveAxis (AxisMap.RightCalf, 0f, 0f, 0f);
+		moveAxis (AxisMap.LeftThigh, 0f, 0f, 0f);
+		moveAxis (AxisMap.LeftCalf, 0f, 0f, 0f);
 	}
 
 	//初期ポースへ戻すアニメーション
 	public void InitializeAxesAnimation ()
 	{
 		int step = 30;
-		StartCoroutine (movePartsAnimation (1, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (1, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (11, 0f, 0f, 0f , step));
-		StartCoroutine (moveAxisAnimation (2, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (3, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (4, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (5, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (6, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (7, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (8, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (9, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (10, 0f, 0f, 0f, step));
+		StartCoroutine (movePartsAnimation (AxisMap.Body, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.Body, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.Neck, 0f, 0f, 0f , step));
+		StartCoroutine (moveAxisAnimation (AxisMap.Head, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.RightUpperArm, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.RightForeArm, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.LeftUpperArm, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.LeftForeArm, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.RightThigh, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.RightCalf, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.LeftThigh, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.LeftCalf, 0f, 0f, 0f, step));
 	}
 
 
@@ -406,17 +406,17 @@ public class AnimationManager : MonoBehaviour {
 		if (absPowerX > limit) {
 			return;
 		}
-		// For example, powerX 40 and powerY 0 shift part 1 by (1, 0.2, 0) and rotate axis 1 by -20
-		// and axis 2 by -40.
-		moveParts (1, powerX / 40f, (absPowerX / 200f) - powerY/50f, 0f);
-		moveAxis (1, -powerX / 2f);
-		moveAxis (2,  -powerX);
-		moveAxis (3, -absPowerX);
-		moveAxis (5,  absPowerX);
-		moveAxis (7, -absPowerX / 2f);
-		moveAxis (8, -absPowerX / 2f);
-		moveAxis (9, absPowerX / 2f);
-		moveAxis (10, absPowerX / 2f);
+		// For example, powerX 40 and powerY 0 shift the body by (1, 0.2, 0) and rotate the body by
+		// -20 and the head by -40.
+		moveParts (AxisMap.Body, powerX / 40f, (absPowerX / 200f) - powerY/50f, 0f);
+		moveAxis (AxisMap.Body, -powerX / 2f);
+		moveAxis (AxisMap.Head,  -powerX);
+		moveAxis (AxisMap.RightUpperArm, -absPowerX);
+		moveAxis (AxisMap.LeftUpperArm,  absPowerX);
+		moveAxis (AxisMap.RightThigh, -absPowerX / 2f);
+		moveAxis (AxisMap.RightCalf, -absPowerX / 2f);
+		moveAxis (AxisMap.LeftThigh, absPowerX / 2f);
+		moveAxis (AxisMap.LeftCalf, absPowerX / 2f);
 	}
 
 	public void PullHitomiHand (float horizontalPower, float verticalPower, bool rightHand)
@@ -429,11 +429,11 @@ public class AnimationManager : MonoBehaviour {
 		int axisNum1;
 		int axisNum2;
 		if (rightHand) {
-			axisNum1 = 3;
-			axisNum2 = 4;
+			axisNum1 = AxisMap.RightUpperArm;
+			axisNum2 = AxisMap.RightForeArm;
 		} else {
-			axisNum1 = 5;
-			axisNum2 = 6;
+			axisNum1 = AxisMap.LeftUpperArm;
+			axisNum2 = AxisMap.LeftForeArm;
 			// The left arm mirrors the right, so its vertical term flips sign.
 			verticalPower *= -1;
 		}
@@ -462,35 +462,36 @@ public class AnimationManager : MonoBehaviour {
 			rot5 = 10;
 		}
 
-		StartCoroutine (movePartsAnimation (1, -2.5f * dir, -1.5f, 0f, step));
-		StartCoroutine (moveAxisAnimation (1, 0f, 0f, 85 * dir, step));
-		StartCoroutine (moveAxisAnimation (2, 0f, 0f, 15 * dir, step));
-		StartCoroutine (moveAxisAnimation (3, 0f, 0f, rot3, step));
-		StartCoroutine (moveAxisAnimation (4, 0f, 0f, 0, step));
-		StartCoroutine (moveAxisAnimation (5, 0f, 0f, rot5, step));
-		StartCoroutine (moveAxisAnimation (6, 0f, 0f, 0, step));
-		StartCoroutine (moveAxisAnimation (7, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (8, 0f, 0f, 0, step));
-		StartCoroutine (moveAxisAnimation (9, 0f, 0f, 0f, step));
-		StartCoroutine (moveAxisAnimation (10, 0f, 0f, 0, step));
+		StartCoroutine (movePartsAnimation (AxisMap.Body, -2.5f * dir, -1.5f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.Body, 0f, 0f, 85 * dir, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.Head, 0f, 0f, 15 * dir, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.RightUpperArm, 0f, 0f, rot3, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.RightForeArm, 0f, 0f, 0, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.LeftUpperArm, 0f, 0f, rot5, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.LeftForeArm, 0f, 0f, 0, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.RightThigh, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.RightCalf, 0f, 0f, 0, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.LeftThigh, 0f, 0f, 0f, step));
+		StartCoroutine (moveAxisAnimation (AxisMap.LeftCalf, 0f, 0f, 0, step));
 	}
 
 	public void PullSlippedHitomi (float horizontalPower, float verticalPower, bool isRight)
 	{
 		var dir = 1;
-		var rot5 = 5;
+		var rot5 = AxisMap.LeftUpperArm;
 		if (!isRight) {
 			dir = -1;
-			rot5 = 3;
+			rot5 = AxisMap.RightUpperArm;
 		}
 
 		verticalPower *= 2f;
 		horizontalPower *= 1.5f;
 
-		moveParts (1,       -2.5f * dir - verticalPower * dir / 40f + horizontalPower / 40f,           -1.5f - verticalPower / 50f + horizontalPower * dir / 80f, 0f);
-		moveAxis (1,       85 * dir + verticalPower * dir - horizontalPower / 2f);
-		moveAxis (2,       15 * dir - verticalPower * dir / 2f - horizontalPower * dir / 4f);
-		// rot5 is used as an axis number: axis 5 when slipping right, axis 3 when slipping left.
+		moveParts (AxisMap.Body,       -2.5f * dir - verticalPower * dir / 40f + horizontalPower / 40f,           -1.5f - verticalPower / 50f + horizontalPower * dir / 80f, 0f);
+		moveAxis (AxisMap.Body,       85 * dir + verticalPower * dir - horizontalPower / 2f);
+		moveAxis (AxisMap.Head,       15 * dir - verticalPower * dir / 2f - horizontalPower * dir / 4f);
+		// rot5 is used as an axis number: the left upper arm when slipping right, the right upper arm
+		// when slipping left.
 		moveAxis (rot5, -verticalPower * dir - horizontalPower * dir / 4f);
 	}
 
@@ -499,7 +500,7 @@ public class AnimationManager : MonoBehaviour {
 		if (HitomiAnimator != null) {
 			return;
 		}
-		HitomiAnimator = AxisMap.GetBodyPart (0).AddComponent<Animator>();
+		HitomiAnimator = AxisMap.GetBodyPart (AxisMap.Hitomi).AddComponent<Animator>();
 		// The controller is loaded from Resources each time the Animator is re-created.
 		HitomiAnimator.runtimeAnimatorController = Resources.Load("Animations/Hitomi", typeof(RuntimeAnimatorController)) as RuntimeAnimatorController;
 	}
@@ -555,22 +556,22 @@ public class AnimationManager : MonoBehaviour {
 
 	public void MoveDown ()
 	{
-		AxisMap.GetBodyPart (1).transform.localPosition = new Vector3(0, -1, 0);
+		AxisMap.GetBodyPart (AxisMap.Body).transform.localPosition = new Vector3(0, -1, 0);
 	}
 
 	public void MoveRight ()
 	{
-		AxisMap.GetBodyPart (1).transform.localPosition = new Vector3(1, 0, 0);
+		AxisMap.GetBodyPart (AxisMap.Body).transform.localPosition = new Vector3(1, 0, 0);
 	}
 
 	public void MoveLeft ()
 	{
-		AxisMap.GetBodyPart (1).transform.localPosition = new Vector3(-1, 0, 0);
+		AxisMap.GetBodyPart (AxisMap.Body).transform.localPosition = new Vector3(-1, 0, 0);
 	}
 
 	public void ReturnPosition ()
 	{
-		AxisMap.GetBodyPart (1).transform.localPosition = new Vector3(0, 0, 0);
+		AxisMap.GetBodyPart (AxisMap.Body).transform.localPosition = new Vector3(0, 0, 0);
 	}
 
 	public void testRotate ()

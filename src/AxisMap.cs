@@ -44,17 +44,17 @@ public static class AxisMap {
 	/// here.
 	/// </summary>
 	public static void CreateDictionary() {
-		GameObject hitomi = GameObject.Find(AxisName[0]);
-		GameObject body = hitomi.transform.FindChild(AxisName[1]).gameObject;
+		GameObject hitomi = GameObject.Find(AxisName[AxisMap.Hitomi]);
+		GameObject body = hitomi.transform.FindChild(AxisName[AxisMap.Body]).gameObject;
 		GameObject neck = body.transform.FindChild(AxisName[AxisMap.Neck]).gameObject;
-		GameObject head = neck.transform.FindChild(AxisName[2]).gameObject;
-		GameObject rightUpperArm = body.transform.FindChild(AxisName[3]).gameObject;
-		GameObject rightForeArm = rightUpperArm.transform.FindChild(AxisName[4]).gameObject;
-		GameObject leftUpperArm = body.transform.FindChild(AxisName[5]).gameObject;
-		GameObject leftForeArm = leftUpperArm.transform.FindChild(AxisName[6]).gameObject;
-		GameObject rightThigh = body.transform.FindChild(AxisName[7]).gameObject;
-		GameObject rightCalf = rightThigh.transform.FindChild(AxisName[8]).gameObject;
-		GameObject leftThigh = body.transform.FindChild(AxisName[9]).gameObject;
+		GameObject head = neck.transform.FindChild(AxisName[AxisMap.Head]).gameObject;
+		GameObject rightUpperArm = body.transform.FindChild(AxisName[AxisMap.RightUpperArm]).gameObject;
+		GameObject rightForeArm = rightUpperArm.transform.FindChild(AxisName[AxisMap.RightForeArm]).gameObject;
+		GameObject leftUpperArm = body.transform.FindChild(AxisName[AxisMap.LeftUpperArm]).gameObject;
+		GameObject leftForeArm = leftUpperArm.transform.FindChild(AxisName[AxisMap.LeftForeArm]).gameObject;
+		GameObject rightThigh = body.transform.FindChild(AxisName[AxisMap.RightThigh]).gameObject;
+		GameObject rightCalf = rightThigh.transform.FindChild(AxisName[AxisMap.RightCalf]).gameObject;
+		GameObject leftThigh = body.transform.FindChild(AxisName[AxisMap.LeftThigh]).gameObject;
 		GameObject leftCalf = leftThigh.transform.FindChild(AxisName[AxisMap.LeftCalf]).gameObject;
 
 		// Recreated on every call, so calling this again after a scene reload rebinds to the new

@@ -343,7 +343,7 @@ public class TouchManager : MonoBehaviour {
 
         }
         //腕
-        else if (this.touchedPart.Equals(AxisMap.AxisName[2]))
+        else if (this.touchedPart.Equals(AxisMap.AxisName[AxisMap.Head]))
         {
             // The hold time is measured from the last touch-down.
             float touchInterval = Time.realtimeSinceStartup - this.touchStartTime;
@@ -368,7 +368,7 @@ public class TouchManager : MonoBehaviour {
 
             ManagerList.AnimationManager.PullHitomi(dx, dy);
         }
-        else if (this.touchedPart.Equals(AxisMap.AxisName[4]))
+        else if (this.touchedPart.Equals(AxisMap.AxisName[AxisMap.RightForeArm]))
         {
             var diffpoint = clickPoint - DownPoint;
 
@@ -378,7 +378,7 @@ public class TouchManager : MonoBehaviour {
             ManagerList.AnimationManager.PullHitomiHand(dx, dy, true);
 
         }
-        else if (this.touchedPart.Equals(AxisMap.AxisName[6]))
+        else if (this.touchedPart.Equals(AxisMap.AxisName[AxisMap.LeftForeArm]))
         {
             //down点から現在までの差分を取る
             var diffpoint = clickPoint - DownPoint;
@@ -409,7 +409,7 @@ public class TouchManager : MonoBehaviour {
             return;
         }
         //slip check
-        else if (this.touchedPart.Equals(AxisMap.AxisName[2]))
+        else if (this.touchedPart.Equals(AxisMap.AxisName[AxisMap.Head]))
         {
             // This uses the last moved point rather than the release position. Frames with no
             // movement never update PreviousPoint.

@@ -742,7 +742,7 @@ public class UIManager : MonoBehaviour {
 	public void onKeywordButtonClicked() {
 		ShowMainMenus (false);
 		ManagerList.SceneTransManager.AddScene ("Keyword");
-		ManagerList.AnimationManager.MovePartsCommand (1, -1, 0f, 0f, 100);
+		ManagerList.AnimationManager.MovePartsCommand (AxisMap.Body, -1, 0f, 0f, 100);
 	}
 
 	public void ShowMainMenus(bool active) {
