@@ -83,7 +83,7 @@ public class DiamondPanel : MonoBehaviour
 	//ダイヤモンド中身
 	public Transform SetChild(GameObject parent, GameObject child, string name = null){
 		
-		GameObject c = (GameObject)Instantiate(child);
+		GameObject c = Instantiate(child);
 		// SetParent keeps the world position, so local position and scale are reset after it.
 		c.transform.SetParent (parent.transform);
 		c.transform.localPosition = new Vector3 (0, 0, 0);

@@ -74,16 +74,16 @@ public class FallingSkillManager : MonoBehaviour {
 		
 		GameObject skillBallObj;
 		if (skillType == SkillList.Diamond) {
-			skillBallObj = Object.Instantiate (this.DiamondBall) as GameObject;
+			skillBallObj = Object.Instantiate (this.DiamondBall);
 			skillBallObj.GetComponent<SkillBallScript> ().Initialize (skillType);
 		} else if (skillType >= SkillList.SkillName.Length) {
 			// Indexes past the built-in skills map onto scenario skills. With 6 built-in skills,
 			// index 7 gives scenario skill 1.
 			int specialId = skillType - SkillList.SkillName.Length;
-			skillBallObj = Object.Instantiate (this.SkillBall) as GameObject;
+			skillBallObj = Object.Instantiate (this.SkillBall);
 			skillBallObj.GetComponent<SkillBallScript> ().Initialize (this.scenarioSkill.GetSkillList (LocalScenarioManager.SkillType.FalingSkill)[specialId]);
 		} else {
-			skillBallObj = Object.Instantiate (this.SkillBall) as GameObject;
+			skillBallObj = Object.Instantiate (this.SkillBall);
 			skillBallObj.GetComponent<SkillBallScript>().Initialize (skillType);
 		}
 		skillBallObj.transform.SetParent (this.canvas.transform);

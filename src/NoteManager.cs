@@ -100,7 +100,7 @@ public class NoteManager : MonoBehaviour
 	/// </summary>
 	private Transform SetChild (GameObject parent, GameObject child, string name = null)
 	{
-		GameObject c = (GameObject)GameObject.Instantiate (child);
+		GameObject c = GameObject.Instantiate (child);
 		c.transform.SetParent (parent.transform);
 		c.transform.localPosition = new Vector3 (0, 0, 0);
 		c.transform.localScale = new Vector3 (1, 1, 1);

@@ -112,7 +112,7 @@ public class SettingPanel : MonoBehaviour
 	
 	public Transform SetChild(GameObject parent, GameObject child, string name = null){
  
-		GameObject c = (GameObject)Instantiate(child);
+		GameObject c = Instantiate(child);
 		// SetParent keeps the world position here, so local position and scale are reset
 		// afterwards.
 		c.transform.SetParent (parent.transform);

@@ -455,7 +455,7 @@ public class ShopItemManager : MonoBehaviour
 	/// </summary>
 	public Transform SetChild(GameObject parent, GameObject child, string name = null)
 	{
-		GameObject childObject = Object.Instantiate (child) as GameObject;
+		GameObject childObject = Object.Instantiate (child);
 		childObject.transform.SetParent (parent.transform);
 		childObject.transform.localPosition = new Vector3 (0f, 0f, 0f);
 		childObject.transform.localScale = new Vector3 (1, 1, 1);

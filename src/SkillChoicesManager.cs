@@ -28,7 +28,7 @@ public class SkillChoicesManager : MonoBehaviour, ITextInputReceiver {
 		this.choices = new List<string> (choices);
 		IsShowing = true;
 		LocalScenarioManager.GetInstance ().AddNextReceiver (this);
-		ManagerList.PopupManager.SetChoicesText ((IList)this.choices);
+		ManagerList.PopupManager.SetChoicesText (this.choices);
 		ManagerList.PopupManager.PopupChoicePanel ();
 	}
 

@@ -203,7 +203,7 @@ public class SkillListManager : MonoBehaviour
 	public Transform SetChild(GameObject parent		/* Content node */,
 	                   GameObject child			/* sampleChild */, string name = null)
 	{
-		GameObject obj = Instantiate(child) as GameObject;
+		GameObject obj = Instantiate(child);
 		obj.transform.SetParent(parent.transform);
 		// Zeroed position and unit scale are reset after SetParent, since reparenting keeps world
 		// values by default and a scaled canvas would otherwise distort the clone.
@@ -218,7 +218,7 @@ public class SkillListManager : MonoBehaviour
 	                   GameObject child			/* sampleChild */,
 	                   string name = null)		/* Optional */
 	{
-		GameObject obj = Instantiate(child) as GameObject;
+		GameObject obj = Instantiate(child);
 		obj.transform.SetParent(parent.transform);
 		obj.transform.localPosition = new Vector3(0, 0, 0);
 		obj.transform.localScale = new Vector3(1, 1, 1);
