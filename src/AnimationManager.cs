@@ -421,7 +421,6 @@ public class AnimationManager : MonoBehaviour {
 
 	public void PullHitomiHand (float horizontalPower, float verticalPower, bool rightHand)
 	{
-		var absPowerY = Mathf.Abs (verticalPower);
 		// Only downward (negative) vertical pull is kept. Upward pull is clamped to 0.
 		if (verticalPower > 0) {
 			verticalPower = 0f;

@@ -242,12 +242,10 @@ public class AssetBundleGateway : MonoBehaviour
     }
 
     /// <summary>
-    /// The zero-second wait defers the load by one frame. startTime and elapsedTime are measured
-    /// but never used.
+    /// The zero-second wait defers the load by one frame.
     /// </summary>
     private IEnumerator loadSpriteData (string itemId, string assetBundleName, string assetName)
     {
-		float startTime = Time.realtimeSinceStartup;
 		yield return new WaitForSeconds (0f);
 		var request = AssetBundleManager.LoadAssetAsync(assetBundleName, assetName, typeof(Sprite));
         if (request == null)
@@ -256,7 +254,6 @@ public class AssetBundleGateway : MonoBehaviour
         Sprite sprite = request.GetAsset<Sprite>();
 		Equipment item = Equipment.GetInstance (itemId);
 		item.SpriteImage = sprite;
-		float elapsedTime = Time.realtimeSinceStartup - startTime;
 		IncrementLoadedCount ();
     }
 

@@ -439,7 +439,7 @@ public class DataLoader : MonoBehaviour
 
 	public void LoadItemInfo (string itemId)
 	{
-		string path = LoadTextInformation (DataType.Item, Path.Combine (itemId, ItemInfoFileName));
+		LoadTextInformation (DataType.Item, Path.Combine (itemId, ItemInfoFileName));
 	}
 
 	private void handleException ()

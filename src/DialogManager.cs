@@ -92,7 +92,6 @@ public class DialogManager : MonoBehaviour
 			logList.RemoveAt (0);
 		}
 		LogJSON log = new LogJSON (name, speech);
-		string json = JsonUtility.ToJson (log);
 		logList.Add (log);
 		PrefsUtility.SaveList<LogJSON> (logPrefsKey, logList);
 	}

@@ -246,7 +246,7 @@ public class FileDataManager : MonoBehaviour
 
 	public void LoadItemInfo (string itemId)
 	{
-		string info = LoadTextInformation (DataType.Item, Path.Combine (itemId, ItemInfoFileName));
+		LoadTextInformation (DataType.Item, Path.Combine (itemId, ItemInfoFileName));
 	}
 
 

@@ -42,7 +42,6 @@ public class MapScenarioModel
         Dictionary<string, List<string>> groupScenario_dic = new Dictionary<string, List<string>>();
 
         string groupName = null;
-        List<string> groupsScenario = new List<string>();
 
         const string TAG_SCENARIO = "Scenario";
         string tag = string.Empty;

@@ -121,7 +121,6 @@ public static class MyJsonParser
 		List<int> endIndexList = new List<int>();
 		GetBiggestSurroundedIndex(jsonString, "{", "}", ref startIndexList, ref endIndexList);
 
-		string jsonStringConverted = jsonString;
 		for (int i = 0; i < startIndexList.Count; i++)
 		{
 			string objectJsonString = jsonString.Substring(startIndexList[i], endIndexList[i] - startIndexList[i] + 1);

@@ -84,7 +84,7 @@ public class NotePanel : MonoBehaviour
 
 			// Set before SetChild because Instantiate copies the template with its current text.
 			_nodeText.text = learnedTextText;
-			Button text = SetChild (_itemListContent, _itemNode).GetComponent<Button> ();
+			SetChild (_itemListContent, _itemNode);
 		}
 	}
 

@@ -83,10 +83,9 @@ public class PrologueManager : MonoBehaviour
 				yield return new WaitForSeconds (waitSecond);
 			}
 
-			string dot2 = dot;
-			for (int j = 0; j < dot2.Length; j++)
+			for (int j = 0; j < dot.Length; j++)
 			{
-				char ch =dot2[j];
+				char ch =dot[j];
 				mainText.text += ch;
 				yield return new WaitForSeconds(0.3f);
 			}

@@ -180,8 +180,7 @@ public class UIManager : MonoBehaviour {
 		// The countdown on the story button only runs while the story is locked; it needs timer,
 		// which Start creates.
 		if (!_storyFlag) {
-			var delta = Time.deltaTime;
-			timer.UpdateTimer (delta);
+			timer.UpdateTimer (Time.deltaTime);
 			StoryButton.GetComponentInChildren<Text> ().text = timer._currentTimer;
 		}
 		setDiamondNum ();
@@ -404,9 +403,8 @@ public class UIManager : MonoBehaviour {
 	/// </summary>
 	private IEnumerator DisplayTextString(string text) {
 		IsHitomiUtteranceDisplaying = true;
-		var ut = text;
-		for(int i =0; i < ut.Length; i++){
-			var character = ut[i];
+		for(int i =0; i < text.Length; i++){
+			var character = text[i];
 			HitomiUtterance.text += character;
 			yield return new WaitForSeconds (0.15f);
 		}
