@@ -261,10 +261,10 @@ public class AssetBundleGateway : MonoBehaviour
 	{
 		string assetBundleName = bundleDirName + itemId;
 		string assetName = "All";
-		string temp;
+		string error;
 		// This assumes loadItemInfo has already loaded the bundle for this item. If it has not, ab
 		// is null and the next line throws.
-		LoadedAssetBundle ab = AssetBundleManager.GetLoadedAssetBundle (assetBundleName, out temp);
+		LoadedAssetBundle ab = AssetBundleManager.GetLoadedAssetBundle (assetBundleName, out error);
 		Sprite sprite = ab.m_AssetBundle.LoadAsset<Sprite> (assetName);
 		return sprite;
 	}
@@ -274,8 +274,8 @@ public class AssetBundleGateway : MonoBehaviour
 		string assetBundleName = bundleDirName + itemId;
 		// partNum indexes AxisMap.AxisServerName, so it must be a valid index into that array.
 		string assetName = AxisMap.AxisServerName [partNum];
-		string temp;
-		LoadedAssetBundle ab = AssetBundleManager.GetLoadedAssetBundle (assetBundleName, out temp);
+		string error;
+		LoadedAssetBundle ab = AssetBundleManager.GetLoadedAssetBundle (assetBundleName, out error);
 		Sprite sprite = ab.m_AssetBundle.LoadAsset<Sprite> (assetName);
 		ManagerList.ItemManager.SetPartSprite (sprite.texture, partNum, pivot);
 		yield return new WaitForEndOfFrame ();
@@ -286,8 +286,8 @@ public class AssetBundleGateway : MonoBehaviour
 	{
 		string assetBundleName = bundleDirName + itemId;
 		string assetName = AxisMap.AxisServerName [partNum];
-		string temp;
-		LoadedAssetBundle ab = AssetBundleManager.GetLoadedAssetBundle (assetBundleName, out temp);
+		string error;
+		LoadedAssetBundle ab = AssetBundleManager.GetLoadedAssetBundle (assetBundleName, out error);
 		Sprite sprite = ab.m_AssetBundle.LoadAsset<Sprite> (assetName);
 		return sprite.texture;
 	}

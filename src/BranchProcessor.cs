@@ -121,11 +121,10 @@ public class BranchProcessor : ISkillChoicesReceiver, IToWaitFor, ITextInputRece
 	/// </param>
 	public void ProcessBranchChoices (IList<string> choices, IList<string> nexts, MapScenarioExecuter mapScenarioExecuter)
 	{
-		SkillChoicesManager Instance = SkillChoicesManager.Instance;
 		this.nexts = nexts;
 		this.mapScenarioExecuter = mapScenarioExecuter;
 		Run (ProcessType.BranchChoices);
-		Instance.SetChoices (this, choices);
+		SkillChoicesManager.Instance.SetChoices (this, choices);
 	}
 	
 	public void ProcessRegisterChoices(IList<string> choices, IList<string> values, Dictionary<string,string> dcRegister, string keyRegister)
@@ -140,12 +139,11 @@ public class BranchProcessor : ISkillChoicesReceiver, IToWaitFor, ITextInputRece
 			Debug.LogWarning("choices.Count: " + choices.Count.ToString()
 				+ ", valiues.Count:" + values.Count.ToString()+ " ;");
 		}
-		SkillChoicesManager Instance = SkillChoicesManager.Instance;
 		this.dcRegister = dcRegister;
 		this.values = values;
 		this.keyRegister = keyRegister;
 		Run (ProcessType.RegisterChoices);
-		Instance.SetChoices (this, choices);
+		SkillChoicesManager.Instance.SetChoices (this, choices);
 	}
 	
 	/// <summary>

@@ -223,8 +223,7 @@ public class GatyaManager : MonoBehaviour {
         }
         itemAnimation.Play();
         StartCoroutine(SetItemRank(currentNewItem.itemRank));
-        string itemName = currentNewItem.itemName;
-        this.itemName.text = itemName;
+        this.itemName.text = currentNewItem.itemName;
         // Reset so the next draw waits for its own flash.
         isFlashEnd = false;
     }

@@ -55,7 +55,7 @@ public class NoteManager : MonoBehaviour
 	/// <summary>
 	/// Index into the three fixed dates used by DebugAddNotes; cycles 0, 1, 2.
 	/// </summary>
-	private int tmp;
+	private int debugDateIndex;
 
 	private void Awake()
 	{
@@ -128,13 +128,13 @@ public class NoteManager : MonoBehaviour
 
 		string[] daates = new string[3]{"2017-03-04", "2017-03-05", "2017-03-06"};
 
-		addNoteToList (daates [tmp], "main text", new List<Dictionary<string, string>> ());
+		addNoteToList (daates [debugDateIndex], "main text", new List<Dictionary<string, string>> ());
 
 		PrefsUtility.SaveList<Note>(notePrefsKey, notes);
 
-		tmp++;
-		if (tmp ==3) {
-			tmp = 0;
+		debugDateIndex++;
+		if (debugDateIndex ==3) {
+			debugDateIndex = 0;
 		}
 
 	}
@@ -166,7 +166,7 @@ public class NoteManager : MonoBehaviour
 		if (learnedTextsList == null) {
             addNoteToList(date, mainText, new List<Dictionary<string, string>>());
 		} else {
-            List<Dictionary<string, string>> debugList = new List<Dictionary<string, string>>();
+            List<Dictionary<string, string>> learnedTexts = new List<Dictionary<string, string>>();
 
             foreach (IDictionary dic in learnedTextsList) {
                 Dictionary<string, string> childDic = new Dictionary<string, string>();
@@ -178,10 +178,10 @@ public class NoteManager : MonoBehaviour
                     // learned_texts entry throws.
                     childDic.Add(str, ((string)dic [str]));
                 }
-                debugList.Add(childDic);
+                learnedTexts.Add(childDic);
             }
 
-            addNoteToList(date, mainText, debugList);
+            addNoteToList(date, mainText, learnedTexts);
 		}
 	
 	}
