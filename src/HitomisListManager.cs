@@ -28,7 +28,7 @@ public class HitomisListManager : MonoBehaviour
 
 	private void Awake()
 	{
-		ManagerList.HitmosListManager = this;
+		ManagerList.HitomisListManager = this;
 	}
 
 	private void Start ()

@@ -56,7 +56,7 @@ public static class ManagerList
 
     public static LocalScenarioManager LocalScenarioManager { get; set; }
 
-    public static HitomisListManager HitmosListManager { get; set; }
+    public static HitomisListManager HitomisListManager { get; set; }
 
     public static SettingPanel SettingPanel { get; set; }
 

@@ -464,7 +464,7 @@ public class PopupManager : MonoBehaviour {
 
     public void PopupHitomisPanel() {
         IsDisplayed = true;
-        ManagerList.HitmosListManager.SetHitomis();
+        ManagerList.HitomisListManager.SetHitomis();
         this.HitomisPanel.Open();
     }
 
@@ -789,8 +789,8 @@ public class PopupManager : MonoBehaviour {
                 // Cancelling a skill gives back one free diamond before removing the item
                 // and reloading both lists.
                 diamondManager.Increment(1, DiamondManager.FreeCoin);
-                ManagerList.HitmosListManager.DeleteSeletectedItem();
-                ManagerList.HitmosListManager.ReloadList();
+                ManagerList.HitomisListManager.DeleteSeletectedItem();
+                ManagerList.HitomisListManager.ReloadList();
                 ManagerList.ShopItemManager.ReloadList();
                 break;
             case AlertTextList.TakePicture:
